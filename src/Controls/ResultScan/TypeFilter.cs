@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+
+namespace FileRecoveryWizard.Controls.ResultScan
+{
+    /// <summary>
+    /// Builds a two-level view under node 555: a group per type, then a "(ext)  description"
+    /// sub-group holding the files. elementsList must already contain key 555.
+    /// </summary>
+    class TypeFilter
+    {
+        class rNode
+        {
+            public TestEDT.FileInformation info = new TestEDT.FileInformation();
+            public Dictionary<string, ulong> dlist = new Dictionary<string, ulong>();
+            public rNode()
+            {
+            }
+        }
+
+        Dictionary<string, rNode> RootChilds = new Dictionary<string, rNode>();
+        Dictionary<ulong, TestEDT.FileInformation> elementsList = null;
+
+        public TypeFilter(Dictionary<ulong, TestEDT.FileInformation> list)
+        {
+            elementsList = list;
+        }
+
+        /// <summary>
+        /// Matching is exact and case-sensitive. Only files are returned, and the list is empty if
+        /// none match.
+        /// </summary>
+        public List<TestEDT.FileInformation> GetElementsForFolder(string ext)
+        {
+            List<TestEDT.FileInformation> res = new List<TestEDT.FileInformation>();
+
+            List<TestEDT.FileInformation> tmp_list = new List<TestEDT.FileInformation>(
+                    elementsList.Values);
+
+            for (int i = 0; i < tmp_list.Count; i++)
+            {
+                if (!tmp_list[i].IsFile) continue;
+                if (tmp_list[i].Extension == ext)
+                {
+                    res.Add(tmp_list[i]);
+                }
+            }
+            return res;
+        }
+
+        public void CreateTree()
+        {
+            string t1 = Constants.DriveExplorer_UnknownGroup;
+            string t2 = Constants.DriveExplorer_OtherType;
+
+            // Work on a copy, because the loop adds group and sub-group entries to elementsList.
+            List<TestEDT.FileInformation> tmp_list = new List<TestEDT.FileInformation>(
+                    elementsList.Values);
+
+            int cnt = tmp_list.Count;
+            // Group and sub-group references are numbered from here. Dictionary.Add throws if a
+            // scanned entry already uses one of these numbers.
+            ulong StartCounter = 1000;
+            for (int i = (cnt - 1); i >= 0; i--)
+            {
+                if (!tmp_list[i].IsFile) continue;
+                string ext = tmp_list[i].Extension;
+                string keyDesc = "";
+                string keyName = t1;
+
+                // Lookup is by lower-cased extension. An unknown or empty extension goes to t1
+                // with description t2.
+                if (ExtHelper.File_Descriptions.ContainsKey(ext.ToLower()))
+                {
+                    keyDesc = ExtHelper.File_Descriptions[ext.ToLower()].Description;
+                    keyName = ExtHelper.File_Descriptions[ext.ToLower()].Group;
+                    if (keyName.Trim() == "")
+                        keyName = t1;
+                }
+
+                rNode tmpNode;
+                if (!RootChilds.ContainsKey(keyName))
+                {
+                    tmpNode = new rNode();
+                    tmpNode.info.FileReference = StartCounter;
+                    tmpNode.info.ParentDirectoryID = 555;
+                    tmpNode.info.Name = keyName;
+                    StartCounter++;
+                    RootChilds.Add(keyName, tmpNode);
+                    elementsList[555].ReservedFilesInFolder.Add(tmpNode.info.FileReference);
+                    elementsList.Add(tmpNode.info.FileReference, tmpNode.info);
+                }
+
+                if (keyDesc == "") keyDesc = t2;
+
+                TestEDT.FileInformation _info = new TestEDT.FileInformation();
+
+                // For example, "jpg" with "JPEG image" gives "(jpg)  JPEG image", with two spaces.
+                // This name is the sub-group key, so each extension gets its own sub-group.
+                if (ext.Length > 0) _info.Name = string.Format("({0})  {1}", ext, keyDesc);
+                else _info.Name = string.Format("{0}", keyDesc);
+
+                keyDesc = _info.Name;
+
+                if (!RootChilds[keyName].dlist.ContainsKey(keyDesc))
+                {
+                    _info.FileReference = StartCounter;
+                    RootChilds[keyName].info.ReservedFilesInFolder.Add(StartCounter);
+                    RootChilds[keyName].dlist.Add(keyDesc, StartCounter);
+                    _info.ParentDirectoryID = RootChilds[keyName].info.FileReference;
+                    elementsList.Add(StartCounter, _info);
+                    StartCounter++;
+                }
+                ulong csid = RootChilds[keyName].dlist[keyDesc];
+
+                tmp_list[i].ParentType___ID = elementsList[csid].FileReference;
+                elementsList[csid].ReservedFilesInFolder.Add(tmp_list[i].FileReference);
+
+                if (tmp_list[i].IsDeleted)
+                    MarkParrent(tmp_list[i].ParentType___ID);
+            }
+        }
+
+        /// <summary>
+        /// Marks the node and its parents up to and including 555. Every parent on the chain must
+        /// exist in elementsList.
+        /// </summary>
+        void MarkParrent(ulong id)
+        {
+            // An already-marked node means its parents were marked too.
+            if (elementsList[id].IsIncludeDeleted) return;
+            elementsList[id].IsIncludeDeleted = true;
+            
+            if (elementsList[id].FileReference != 555)
+                MarkParrent(elementsList[id].ParentDirectoryID);
+        }
+    }
+}

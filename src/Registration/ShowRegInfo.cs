@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using FileRecoveryWizard;
+
+namespace FileRecoveryWizard.Registration
+{
+    public class ShowRegInfo
+    {
+        public static void CreateTrialForm()
+        {
+            Trial tOtimer = new Trial();
+            // Modal over the main form; this call returns only when the trial dialog closes.
+            tOtimer.ShowDialog(frmMain.myForm);
+        }
+    }
+}
