@@ -1,4 +1,5 @@
 using FileRecoveryWizard;
+using FileRecoveryWizard.myForms;
 using System.Windows.Forms;
 
 namespace FileRecoveryWizard.Registration

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using FileRecoveryWizard;
+using FileRecoveryWizard.myForms;
 
 namespace FileRecoveryWizard.Registration
 {

@@ -1,10 +1,11 @@
+using FileRecoveryWizard.myForms;
 namespace FileRecoveryWizard.Controls.FullScan {
 	public partial class ucFullScan : System.Windows.Forms.UserControl {
 		private class BlockEntryes {
 			public BlockEntryes() {
 			}
 		}
-		private TestNORREMEX.FileSystem fs;
+		private TestEDT.FileSystem fs;
 		private System.Windows.Forms.Timer t;
 		private System.Threading.Thread worker;
 		private delegate void fullscan_DisableStop();
@@ -39,7 +40,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 		public bool IsProgress = true;
 		private bool stop = false;
 		private System.ComponentModel.IContainer components = null;
-		public ucFullScan(long _Size, TestNORREMEX.FileSystem _fs, ucDriveExplorer _drvExpl) {
+		public ucFullScan(long _Size, TestEDT.FileSystem _fs, ucDriveExplorer _drvExpl) {
 			this.fs = _fs;
 			SectorSize = (int)fs.BytesPerSector;
 			if (!(SectorSize > 0)) SectorSize = 512;
@@ -139,13 +140,13 @@ namespace FileRecoveryWizard.Controls.FullScan {
 					this.t_Tick(new object(), new System.EventArgs());
 					lblProgress.Text = FileRecoveryWizard.Classes.Constants.FullScan_ScanCompleted;
 					if (!drvExplorer.FullElements.ContainsKey(333)) {
-						TestNORREMEX.FileInformation fil = new TestNORREMEX.FileInformation();
+						TestEDT.FileInformation fil = new TestEDT.FileInformation();
 						fil.ParentDirectoryID = 1;
 						fil.FileReference = 333;
 						drvExplorer.FullElements.Add(333, fil);
 					}
 					{
-						TestNORREMEX.FileInformation fil = new TestNORREMEX.FileInformation();
+						TestEDT.FileInformation fil = new TestEDT.FileInformation();
 						fil.FileReference = 888;
 						fil.ParentDirectoryID = 333;
 						fil.Name = FileRecoveryWizard.Classes.Constants.FullScan_FolderForFullScanFiles;
@@ -154,9 +155,9 @@ namespace FileRecoveryWizard.Controls.FullScan {
 					}
 					drvExplorer.FullElements[333].ReservedFilesInFolder.Add(888);
 					drvExplorer.MaxID += (ulong)(fs.LostFiles.Count + 100);
-					foreach (TestNORREMEX.FullScan.LostFileInfo lfi in fs.LostFiles.Values) {
+					foreach (TestEDT.FullScan.LostFileInfo lfi in fs.LostFiles.Values) {
 						if (!drvExplorer.FullElements.ContainsKey(drvExplorer.MaxID + lfi.SectorNumber)) {
-							TestNORREMEX.FileInformation fil = new TestNORREMEX.FileInformation();
+							TestEDT.FileInformation fil = new TestEDT.FileInformation();
 							fil.Name = string.Format(FileRecoveryWizard.Classes.Constants.FullScan_Sector, lfi.SectorNumber.ToString().PadLeft(drvExplorer.FS_total.TotalSectors.ToString().Length, '0'));
 							fil.ParentDirectoryID = 888;
 							fil.IsFile = false;
@@ -167,7 +168,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 							continue;
 						}
 						{
-							TestNORREMEX.FileInformation fil = new TestNORREMEX.FileInformation();
+							TestEDT.FileInformation fil = new TestEDT.FileInformation();
 							fil.Name = lfi.FileName;
 							fil.FileReference = lfi.FileReference;
 							fil.Extension = BraviRex.Signatures.Signatures.SignaturesList[lfi.Signature].extension;
@@ -209,7 +210,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 		private void fullscan_DoWork() {
 			try {
 				if (fs is FileRescueLib.UnknownFS) {
-					fs.BeginFullScan(new TestNORREMEX.FullScan.FSSettings() {
+					fs.BeginFullScan(new TestEDT.FullScan.FSSettings() {
 						FirstDataSector = 0,
 						SectorsInCluster = 8,
 						Size = (ulong)fs.Length,

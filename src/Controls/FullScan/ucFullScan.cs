@@ -5,7 +5,8 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using FileRecoveryWizard.Classes;
-using TestNORREMEX;
+using TestEDT;
+using FileRecoveryWizard.myForms;
 
 namespace FileRecoveryWizard.Controls.FullScan
 {

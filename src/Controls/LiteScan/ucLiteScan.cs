@@ -8,10 +8,10 @@ using FileRecoveryWizard.Controls.Log;
 using System.Management;
 using FileRecoveryWizard.Classes.Log;
 using FileRecoveryWizard.classes;
+using FileRecoveryWizard.Classes;
 using FileRecoveryWizard.myForms;
 using FileRescueLib;
 using TestEDT;
-using UniversalFS;
 
 namespace FileRecoveryWizard.Controls.LiteScan
 {

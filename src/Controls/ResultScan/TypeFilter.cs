@@ -1,3 +1,4 @@
+using FileRecoveryWizard.Classes;
 using System.Collections.Generic;
 
 namespace FileRecoveryWizard.Controls.ResultScan

@@ -4,7 +4,6 @@ using FileRecoveryWizard.myForms;
 using FileRescueLib;
 using FileRecoveryWizard.Controls.FullScan;
 using TestEDT;
-using UniversalFS;
 
 namespace FileRecoveryWizard.Controls.ResultScan
 {

@@ -6,6 +6,8 @@ using System.IO;
 using System.Xml.Serialization;
 
 using FileRecoveryWizard;
+using FileRecoveryWizard.Classes;
+using FileRecoveryWizard.myForms;
 using FileRecoveryWizard.Properties;
 using FileRescueLib;
 
@@ -83,6 +85,7 @@ namespace FileRecoveryWizard.Controls.TargetFolder
         public bool DetectFolder()
         {
             Settings.settings.RecoveryPath = ConfirmPath(tbFolder.Text);
+            Settings.settings.KeepFolderStructure = chkFolderStructure.Checked;
 
             String drive = GetDriveFromPath(Settings.settings.RecoveryPath); 
 

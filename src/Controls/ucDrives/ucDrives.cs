@@ -8,7 +8,7 @@ using FileRecoveryWizard.Classes;
 using FileRescueLib;
 using _explorer.Tree;
 using System.IO;
-using FileRecoveryWizard.Settings;
+using FileRecoveryWizard.myForms;
 using _explorer.Tree.NodeControls;
 
 namespace FileRecoveryWizard.Controls.ucDrives
@@ -221,7 +221,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             }
             Drive d = n.Tag as Drive;
             // This is set to null for the root and the "Images" group, since they carry no Drive.
-            Settings.Settings.SelectedDrive = d;
+            Settings.SelectedDrive = d;
             if (d != null)
             {
                 pnlRight.Controls.Clear();

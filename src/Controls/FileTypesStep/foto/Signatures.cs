@@ -12,6 +12,7 @@ namespace FileRecoveryWizard.Controls.FileTypesStep.foto
         public static void Init()
         {
             ExtList = new List<string>();
+            SignaturesList = new Dictionary<int, LibrarySignatures.FileSignatures>(LibrarySignatures.SignaturesList);
             worker_DoWork();
         }
 
