@@ -192,10 +192,15 @@ namespace FileRecoveryWizard.Tests
         public static Action<Form> OnDialog;
         public static DialogResult Answer = DialogResult.OK;
         static System.Windows.Forms.Timer timer;
+        static int timerThread;
 
+        /// <summary>Starts the dialog watch on this thread (a form's timer ticks on the thread
+        /// that made it, and xunit may run each test on another).</summary>
         public static void WatchDialogs()
         {
-            if (timer != null) return;
+            if (timer != null && timerThread == Thread.CurrentThread.ManagedThreadId) return;
+            if (timer != null) timer.Dispose();
+            timerThread = Thread.CurrentThread.ManagedThreadId;
             timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
@@ -217,19 +222,55 @@ namespace FileRecoveryWizard.Tests
 
         /// <summary>Starts the program's main form with the disk images of the folder disks and a
         /// fresh settings folder; returns when the drive list has been read.</summary>
-        public static frmMain Start(string disks)
+        public static frmMain Start(string disks, bool keepSettings = false)
         {
             Environment.SetEnvironmentVariable("FRW_DISKS", disks);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Images.NewDir());
+            if (!keepSettings) Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Images.NewDir());
+            Settings.settings = null;
+            Settings.SelectedDrive = null;
             Answered.Clear();
             Answer = DialogResult.OK;
             WatchDialogs();
             if (frmMain.myForm != null && !frmMain.myForm.IsDisposed) frmMain.myForm.Close();
             var form = new frmMain();
             form.Show();
-            Until(() => Settings.settings != null && frmMain.wizard != null && frmMain.wizard.Step == 3);
-            Pump(300);
+            Until(() => frmMain.wizard.drivesStep.treeDrives.Model != null);
+            Pump(200);
             return form;
+        }
+
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+        }
+
+        /// <summary>The drive tree's row whose Drive has the given name (or the row's text).</summary>
+        public static _explorer.Tree.TreeNodeAdv Row(string name)
+        {
+            var stack = new Stack<_explorer.Tree.TreeNodeAdv>();
+            stack.Push(frmMain.wizard.drivesStep.treeDrives.Root);
+            while (stack.Count > 0)
+            {
+                var n = stack.Pop();
+                var node = n.Tag as _explorer.Tree.Node;
+                var d = node == null ? null : node.Tag as FileRescueLib.Drive;
+                if ((d != null && d.Name == name) || (node != null && node.Text == name)) return n;
+                foreach (var c in n.Children) stack.Push(c);
+            }
+            return null;
+        }
+
+        /// <summary>Selects the drive and walks the presets into the lite scan; returns when the
+        /// wizard has reached the results page.</summary>
+        public static void ScanDrive(string name, string target)
+        {
+            Row(name).IsSelected = true;
+            Pump(50);
+            frmMain.myForm.btnNext.PerformClick();
+            frmMain.wizard.targetFolderStep.tbFolder.Text = target;
+            frmMain.myForm.btnNext.PerformClick();
+            Until(() => frmMain.wizard.Step == 6);
+            Pump(100);
         }
     }
 }
