@@ -11,7 +11,6 @@ namespace FileRecoveryWizard
         static void Main()
         {
             Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
             Settings.Load();
             Signatures.Init();
             Application.Run(new frmMain());
