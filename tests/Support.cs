@@ -15,9 +15,17 @@ namespace FileRecoveryWizard.Tests
     /// <summary>Disk images made with Debian's dosfstools, mtools and ntfs-3g tools.</summary>
     static class Images
     {
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "frwtest");
+
+        /// <summary>The images of an earlier run go first.</summary>
+        static Images()
+        {
+            if (Directory.Exists(Root)) Directory.Delete(Root, true);
+        }
+
         public static string NewDir()
         {
-            string d = Path.Combine(Path.GetTempPath(), "frwtest", Guid.NewGuid().ToString("N"));
+            string d = Path.Combine(Root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(d);
             return d;
         }
