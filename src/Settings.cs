@@ -20,6 +20,10 @@ namespace FileRecoveryWizard
         public string RegKey = "";
     }
 
+    /// <summary>
+    /// The program's state: the stored options, the drive chosen on the drive page and the
+    /// licence status.
+    /// </summary>
     public static class Settings
     {
         public enum RegStatus { ok, trial, blocked }
@@ -28,6 +32,9 @@ namespace FileRecoveryWizard
         public static FileRescueLib.Drive SelectedDrive;
         public static RegStatus DemoN = RegStatus.trial;
 
+        /// <summary>
+        /// settings.xml in the user's application data folder.
+        /// </summary>
         public static string FileName
         {
             get
@@ -54,12 +61,15 @@ namespace FileRecoveryWizard
             }
             catch
             {
-                settings = null;
+                // Unreadable: the defaults below.
             }
             if (settings == null)
                 settings = new SettingsData();
         }
 
+        /// <summary>
+        /// Writes the settings file, creating its folder.
+        /// </summary>
         public static void Save()
         {
             if (settings == null) return;

@@ -192,7 +192,7 @@ namespace FileRecoveryWizard.Tests
             while (sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(10); }
         }
 
-        /// <summary>Titles and texts of the message boxes answered so far.</summary>
+        /// <summary>Titles of the message boxes answered so far.</summary>
         public static List<string> Answered = new List<string>();
 
         /// <summary>While set, each modal dialog that opens is handed to it; by default a message
@@ -218,7 +218,7 @@ namespace FileRecoveryWizard.Tests
                     f.Tag = "answered";
                     if (f.GetType().Name.Contains("MessageBox"))
                     {
-                        Answered.Add(f.Text + ": " + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)));
+                        Answered.Add(f.Text);
                         f.DialogResult = Answer;
                     }
                     else if (OnDialog != null) OnDialog(f);
@@ -252,7 +252,7 @@ namespace FileRecoveryWizard.Tests
             return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
         }
 
-        /// <summary>The drive tree's row whose Drive has the given name (or the row's text).</summary>
+        /// <summary>The drive tree's row whose Drive has the given name.</summary>
         public static _explorer.Tree.TreeNodeAdv Row(string name)
         {
             var stack = new Stack<_explorer.Tree.TreeNodeAdv>();
@@ -262,7 +262,7 @@ namespace FileRecoveryWizard.Tests
                 var n = stack.Pop();
                 var node = n.Tag as _explorer.Tree.Node;
                 var d = node == null ? null : node.Tag as FileRescueLib.Drive;
-                if ((d != null && d.Name == name) || (node != null && node.Text == name)) return n;
+                if (d != null && d.Name == name) return n;
                 foreach (var c in n.Children) stack.Push(c);
             }
             return null;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using FileRecoveryWizard.Classes;
 using FileRecoveryWizard.Classes.Log;
 using FileRecoveryWizard.Controls.ResultScan;
 using FileRecoveryWizard.myForms;
@@ -94,10 +95,7 @@ namespace FileRecoveryWizard.Controls
         private HashSet<ulong> checkedIds = new HashSet<ulong>();
         /// <summary>Ids already shown in a list, so CheckDeleted ticks a file only the first time.</summary>
         private HashSet<ulong> shownIds = new HashSet<ulong>();
-        /// <summary>Ids TypeFilter added (groups and sub-groups), removed before it runs again.</summary>
-        private HashSet<ulong> typeGroupIds = new HashSet<ulong>();
         private Dictionary<ulong, TreeNode> nodesById = new Dictionary<ulong, TreeNode>();
-        private Dictionary<ulong, ListViewItem> itemsById = new Dictionary<ulong, ListViewItem>();
         private Dictionary<ulong, bool> hasFilesMemo = new Dictionary<ulong, bool>();
         private bool treeBuilt = false;
         private bool filling = false;
@@ -138,7 +136,6 @@ namespace FileRecoveryWizard.Controls
             listView.Columns.Add("State", 80);
             listView.ItemChecked += new ItemCheckedEventHandler(listView_ItemChecked);
             listView.SelectedIndexChanged += new EventHandler(listView_SelectedIndexChanged);
-            listView.DoubleClick += new EventHandler(listView_DoubleClick);
 
             pictureBoxPreview.Dock = DockStyle.Bottom;
             pictureBoxPreview.Height = 180;
@@ -197,21 +194,16 @@ namespace FileRecoveryWizard.Controls
         #region building
 
         /// <summary>
-        /// Adds the drive root (1) and the type root (555) to list, builds the type view with
-        /// TypeFilter, links the elements without a parent under 1, sets MaxID and fills the trees.
-        /// Raises createtreeOk, or createtreeError when building fails.
+        /// Takes the list of a new scan: adds the drive root (1) and the type root (555), builds the
+        /// type view with TypeFilter, links the elements without a parent under 1, sets MaxID and
+        /// fills the trees. Raises createtreeOk, or createtreeError when building fails.
         /// </summary>
         public void CreateTreeFull(Dictionary<ulong, FileInformation> list)
         {
             try
             {
-                if (list == null) list = new Dictionary<ulong, FileInformation>();
-                if (!object.ReferenceEquals(list, FullElements))
-                {
-                    checkedIds.Clear();
-                    shownIds.Clear();
-                    typeGroupIds.Clear();
-                }
+                checkedIds.Clear();
+                shownIds.Clear();
                 FullElements = list;
 
                 FileInformation root;
@@ -241,10 +233,7 @@ namespace FileRecoveryWizard.Controls
                 }
                 MaxID = Math.Max(max + 1, FileSystem.IdBase);
 
-                BuildTypeView();
-                LinkElements();
-                MarkDeletedFolders();
-                FillTrees();
+                BuildTrees();
                 InitComplete = true;
             }
             catch (Exception ex)
@@ -271,67 +260,57 @@ namespace FileRecoveryWizard.Controls
                 CreateTreeFull(FullElements);
                 return;
             }
+            BuildTrees();
+        }
+
+        /// <summary>Refills the trees from FullElements; the type view is opened when visibleVariant is Type.</summary>
+        public void CreateTreeFormAlways()
+        {
+            currentListId = visibleVariant == VisibleVariant.Type ? TypeRootID : RootID;
+            FillTrees();
+        }
+
+        /// <summary>Builds the type view and the folder links from FullElements, then fills the trees.</summary>
+        void BuildTrees()
+        {
             BuildTypeView();
             LinkElements();
             MarkDeletedFolders();
             FillTrees();
         }
 
-        /// <summary>Refills the trees from FullElements; the type view is opened when visibleVariant is Type.</summary>
-        public void CreateTreeFormAlways()
-        {
-            FillTrees();
-            TreeNode open = null;
-            if (visibleVariant == VisibleVariant.Type)
-                nodesById.TryGetValue(TypeRootID, out open);
-            else
-                nodesById.TryGetValue(RootID, out open);
-            if (open != null)
-            {
-                open.Expand();
-                treeView.SelectedNode = open;
-                FillList(NodeId(open));
-            }
-        }
-
         string GetDriveName()
         {
-            string name = null;
-            try
-            {
-                if (fsi != null) name = fsi.GetDriveName();
-            }
-            catch { }
+            string name = fsi != null ? fsi.GetDriveName() : null;
             if (string.IsNullOrEmpty(name)) name = "Drive";
             return name;
+        }
+
+        /// <summary>The groups and sub-groups TypeFilter hung under 555.</summary>
+        HashSet<ulong> TypeGroupIds()
+        {
+            HashSet<ulong> res = new HashSet<ulong>();
+            foreach (ulong g in FullElements[TypeRootID].ReservedFilesInFolder)
+            {
+                res.Add(g);
+                res.UnionWith(FullElements[g].ReservedFilesInFolder);
+            }
+            return res;
         }
 
         /// <summary>Removes the groups of an earlier TypeFilter run, then runs it again.</summary>
         void BuildTypeView()
         {
             FileInformation types = FullElements[TypeRootID];
-            foreach (ulong id in typeGroupIds)
+            foreach (ulong id in TypeGroupIds())
             {
                 FullElements.Remove(id);
             }
-            typeGroupIds.Clear();
             types.ReservedFilesInFolder.Clear();
             types.IsIncludeDeleted = false;
-            foreach (FileInformation e in FullElements.Values)
-            {
-                if (e.IsFile)
-                {
-                    e.ParentType___ID = 0;
-                }
-            }
 
             ExtHelper.CreateIcoList();
-            HashSet<ulong> before = new HashSet<ulong>(FullElements.Keys);
             new TypeFilter(FullElements).CreateTree();
-            foreach (ulong id in FullElements.Keys)
-            {
-                if (!before.Contains(id)) typeGroupIds.Add(id);
-            }
         }
 
         /// <summary>
@@ -340,6 +319,7 @@ namespace FileRecoveryWizard.Controls
         /// </summary>
         void LinkElements()
         {
+            HashSet<ulong> typeGroupIds = TypeGroupIds();
             Dictionary<ulong, HashSet<ulong>> children = new Dictionary<ulong, HashSet<ulong>>();
             foreach (KeyValuePair<ulong, FileInformation> kv in FullElements)
             {
@@ -366,34 +346,39 @@ namespace FileRecoveryWizard.Controls
             }
         }
 
-        /// <summary>Sets IsIncludeDeleted on every folder holding a deleted file somewhere below it.</summary>
+        /// <summary>
+        /// Sets IsIncludeDeleted on every folder below 1 holding a deleted file somewhere below it
+        /// (TypeFilter marks the type view itself).
+        /// </summary>
         void MarkDeletedFolders()
         {
             Dictionary<ulong, bool> memo = new Dictionary<ulong, bool>();
-            foreach (KeyValuePair<ulong, FileInformation> kv in FullElements)
+            AnyFileBelow(RootID, f => f.IsDeleted, memo);
+            foreach (KeyValuePair<ulong, bool> kv in memo)
             {
-                if (!kv.Value.IsFile) HasDeletedBelow(kv.Key, memo);
+                FullElements[kv.Key].IsIncludeDeleted = kv.Value;
             }
         }
 
-        bool HasDeletedBelow(ulong id, Dictionary<ulong, bool> memo)
+        /// <summary>
+        /// True when a file passing test lies somewhere below the folder; memo gets the answer for
+        /// every folder visited.
+        /// </summary>
+        bool AnyFileBelow(ulong id, Predicate<FileInformation> test, Dictionary<ulong, bool> memo)
         {
             bool res;
             if (memo.TryGetValue(id, out res)) return res;
             memo[id] = false;
-            FileInformation e = FullElements[id];
-            res = false;
-            foreach (ulong c in e.ReservedFilesInFolder)
+            foreach (ulong c in FullElements[id].ReservedFilesInFolder)
             {
                 FileInformation ce;
-                if (c == id || !FullElements.TryGetValue(c, out ce)) continue;
-                if (ce.IsFile ? ce.IsDeleted : HasDeletedBelow(c, memo))
+                if (!FullElements.TryGetValue(c, out ce)) continue;
+                if (ce.IsFile ? test(ce) : AnyFileBelow(c, test, memo))
                 {
                     res = true;
                 }
             }
             memo[id] = res;
-            e.IsIncludeDeleted = res;
             return res;
         }
 
@@ -403,7 +388,7 @@ namespace FileRecoveryWizard.Controls
 
         string DisplayName(FileInformation e)
         {
-            if (e.FileReference == FullScanID && string.IsNullOrEmpty(e.Name)) return "Full scan";
+            if (e.FileReference == FullScanID && string.IsNullOrEmpty(e.Name)) return Constants.FullScan_FolderForFullScanFiles;
             if (string.IsNullOrEmpty(e.Name)) return string.Format("({0})", e.FileReference);
             return e.Name;
         }
@@ -413,38 +398,17 @@ namespace FileRecoveryWizard.Controls
             return showExists || e.IsDeleted;
         }
 
-        /// <summary>True when a shown file is somewhere below the folder.</summary>
-        bool HasShownFiles(ulong id)
-        {
-            bool res;
-            if (hasFilesMemo.TryGetValue(id, out res)) return res;
-            hasFilesMemo[id] = false;
-            res = false;
-            foreach (ulong c in FullElements[id].ReservedFilesInFolder)
-            {
-                FileInformation ce;
-                if (c == id || !FullElements.TryGetValue(c, out ce)) continue;
-                if (ce.IsFile ? IsShownFile(ce) : HasShownFiles(c))
-                {
-                    res = true;
-                    break;
-                }
-            }
-            hasFilesMemo[id] = res;
-            return res;
-        }
-
+        /// <summary>False for an empty folder (no shown file below it) when ShowEmpty is off.</summary>
         bool IsShownFolder(ulong id)
         {
-            return showEmpty || HasShownFiles(id);
+            return showEmpty || AnyFileBelow(id, IsShownFile, hasFilesMemo);
         }
 
         int ImageIndexOf(FileInformation e)
         {
             if (!e.IsFile) return e.IsIncludeDeleted ? 2 : 1;
-            string ext = (e.Extension ?? "").ToLower();
-            if (ExtHelper.File_Descriptions != null && ExtHelper.File_Descriptions.ContainsKey(ext))
-                return ExtHelper.File_Descriptions[ext].ImageIndex;
+            ExtHelper.FileDescription fd;
+            if (ExtHelper.File_Descriptions.TryGetValue((e.Extension ?? "").ToLower(), out fd)) return fd.ImageIndex;
             return 0;
         }
 
@@ -457,7 +421,6 @@ namespace FileRecoveryWizard.Controls
         void FillTrees()
         {
             if (!FullElements.ContainsKey(RootID) || !FullElements.ContainsKey(TypeRootID)) return;
-            ExtHelper.CreateIcoList();
             hasFilesMemo.Clear();
             filling = true;
             try
@@ -518,7 +481,6 @@ namespace FileRecoveryWizard.Controls
                 SetPreview(null);
                 listView.BeginUpdate();
                 listView.Items.Clear();
-                itemsById.Clear();
                 FileInformation e;
                 if (!FullElements.TryGetValue(id, out e))
                 {
@@ -527,11 +489,10 @@ namespace FileRecoveryWizard.Controls
                 }
                 List<ListViewItem> folders = new List<ListViewItem>();
                 List<ListViewItem> files = new List<ListViewItem>();
-                HashSet<ulong> done = new HashSet<ulong>();
                 foreach (ulong c in e.ReservedFilesInFolder)
                 {
                     FileInformation ce;
-                    if (c == id || !done.Add(c) || !FullElements.TryGetValue(c, out ce)) continue;
+                    if (!FullElements.TryGetValue(c, out ce)) continue;
                     if (ce.IsFile)
                     {
                         if (!IsShownFile(ce)) continue;
@@ -546,7 +507,6 @@ namespace FileRecoveryWizard.Controls
                     item.SubItems.Add(ce.IsFile ? ce.Size.ToString("N0") : "");
                     item.SubItems.Add(ce.IsDeleted ? "Deleted" : (ce.IsFile ? "Exists" : ""));
                     item.Checked = checkedIds.Contains(c);
-                    itemsById[c] = item;
                     if (ce.IsFile) files.Add(item); else folders.Add(item);
                 }
                 listView.Items.AddRange(folders.ToArray());
@@ -568,8 +528,10 @@ namespace FileRecoveryWizard.Controls
             {
                 TreeNode node;
                 if (nodesById.TryGetValue(id, out node) && node.Checked != value) node.Checked = value;
-                ListViewItem item;
-                if (itemsById.TryGetValue(id, out item) && item.Checked != value) item.Checked = value;
+                foreach (ListViewItem item in listView.Items)
+                {
+                    if ((ulong)item.Tag == id && item.Checked != value) item.Checked = value;
+                }
             }
             finally
             {
@@ -593,16 +555,6 @@ namespace FileRecoveryWizard.Controls
         {
             if (filling || e.Item == null || e.Item.Tag == null) return;
             SetChecked((ulong)e.Item.Tag, e.Item.Checked);
-        }
-
-        void listView_DoubleClick(object sender, EventArgs e)
-        {
-            if (listView.SelectedItems.Count != 1) return;
-            TreeNode node;
-            if (nodesById.TryGetValue((ulong)listView.SelectedItems[0].Tag, out node))
-            {
-                treeView.SelectedNode = node;
-            }
         }
 
         #endregion

@@ -13,8 +13,6 @@ namespace FileRecoveryWizard.Registration
         public TextBox tbKey;
         public Button btnRegister;
         public Button btnContinue;
-        private Label lblNotice;
-        private Label lblKey;
 
         public Trial()
         {
@@ -26,13 +24,13 @@ namespace FileRecoveryWizard.Registration
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(420, 170);
 
-            lblNotice = new Label();
+            Label lblNotice = new Label();
             lblNotice.Location = new Point(12, 12);
             lblNotice.Size = new Size(396, 48);
             lblNotice.Text = "This copy of File Recovery Wizard is not registered.\r\n"
                 + "Enter your registration key and click Register, or click Continue to go on with the trial version.";
 
-            lblKey = new Label();
+            Label lblKey = new Label();
             lblKey.Location = new Point(12, 70);
             lblKey.Size = new Size(110, 20);
             lblKey.Text = "Registration key:";
@@ -42,19 +40,8 @@ namespace FileRecoveryWizard.Registration
             tbKey.Location = new Point(125, 67);
             tbKey.Size = new Size(283, 20);
 
-            btnRegister = new Button();
-            btnRegister.Name = "btnRegister";
-            btnRegister.Text = "&Register";
-            btnRegister.Location = new Point(212, 128);
-            btnRegister.Size = new Size(95, 27);
-            btnRegister.Click += new EventHandler(btnRegister_Click);
-
-            btnContinue = new Button();
-            btnContinue.Name = "btnContinue";
-            btnContinue.Text = "&Continue";
-            btnContinue.Location = new Point(313, 128);
-            btnContinue.Size = new Size(95, 27);
-            btnContinue.Click += new EventHandler(btnContinue_Click);
+            btnRegister = NewButton("btnRegister", "&Register", 212, btnRegister_Click);
+            btnContinue = NewButton("btnContinue", "&Continue", 313, btnContinue_Click);
 
             Controls.Add(lblNotice);
             Controls.Add(lblKey);
@@ -63,6 +50,20 @@ namespace FileRecoveryWizard.Registration
             Controls.Add(btnContinue);
             AcceptButton = btnRegister;
             CancelButton = btnContinue;
+        }
+
+        /// <summary>
+        /// A button of the dialog's bottom row at x.
+        /// </summary>
+        private static Button NewButton(string name, string text, int x, EventHandler click)
+        {
+            Button b = new Button();
+            b.Name = name;
+            b.Text = text;
+            b.Location = new Point(x, 128);
+            b.Size = new Size(95, 27);
+            b.Click += click;
+            return b;
         }
 
         private void btnRegister_Click(object sender, EventArgs e)

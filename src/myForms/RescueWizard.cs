@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 using FileRecoveryWizard.Controls.FullScan;
 using FileRecoveryWizard.Controls.LiteScan;
@@ -14,8 +13,8 @@ namespace FileRecoveryWizard.myForms
     /// </summary>
     public class RescueWizard
     {
-        public const int FirstStep = 3;
-        public const int LastStep = 8;
+        private const int FirstStep = 3;
+        private const int LastStep = 8;
 
         public ucDrivesPage drivesStep;
         public ucTargetFolder targetFolderStep;
@@ -55,7 +54,7 @@ namespace FileRecoveryWizard.myForms
             }
         }
 
-        public Control GetPage(int s)
+        private Control GetPage(int s)
         {
             switch (s)
             {
@@ -69,6 +68,10 @@ namespace FileRecoveryWizard.myForms
             return null;
         }
 
+        /// <summary>
+        /// The current step; setting it shows that page, sets the header and Back/Next, and calls
+        /// Init() of the pages that have one (4, 5, 7). Numbers outside 3..8 are ignored.
+        /// </summary>
         public int Step
         {
             get { return step; }

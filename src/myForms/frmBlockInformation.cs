@@ -10,11 +10,11 @@ namespace FileRecoveryWizard.myForms
     /// </summary>
     public class frmBlockInformation : Form
     {
-        public Label lblBlock;
-        public Label lblSectors;
-        public Label lblState;
-        public ListView lvFiles;
-        public Button btnOK;
+        private Label lblBlock;
+        private Label lblSectors;
+        private Label lblState;
+        private ListView lvFiles;
+        private Button btnOK;
 
         public frmBlockInformation(TestEDT.FileSystem fs, ulong block)
         {
@@ -77,21 +77,15 @@ namespace FileRecoveryWizard.myForms
             lblBlock.Text = string.Format("Block: {0}", block);
             lblSectors.Text = string.Format("Sectors: {0} - {1}", first, last);
 
-            TestEDT.BlockInfo info;
-            if (fs.BlocksInfo != null && fs.BlocksInfo.TryGetValue(block, out info))
+            // ucFullScan opens the form only for a block BlocksInfo holds.
+            TestEDT.BlockInfo info = fs.BlocksInfo[block];
+            lblState.Text = string.Format("State: {0}, files found: {1}", info.IsFree ? "free" : "used", info.Files.Count);
+            foreach (TestEDT.FullScan.LostFileInfo lfi in info.Files)
             {
-                lblState.Text = string.Format("State: {0}, files found: {1}", info.IsFree ? "free" : "used", info.Files.Count);
-                foreach (TestEDT.FullScan.LostFileInfo lfi in info.Files)
-                {
-                    ListViewItem item = new ListViewItem(lfi.FileName);
-                    item.SubItems.Add(lfi.SectorNumber.ToString());
-                    item.SubItems.Add(lfi.Size.ToString("N0"));
-                    lvFiles.Items.Add(item);
-                }
-            }
-            else
-            {
-                lblState.Text = "State: not scanned";
+                ListViewItem item = new ListViewItem(lfi.FileName);
+                item.SubItems.Add(lfi.SectorNumber.ToString());
+                item.SubItems.Add(lfi.Size.ToString("N0"));
+                lvFiles.Items.Add(item);
             }
             this.ResumeLayout(false);
             this.PerformLayout();

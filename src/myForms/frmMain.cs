@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using FileRecoveryWizard.Classes.Log;
+using FileRecoveryWizard.Properties;
 using FileRecoveryWizard.Registration;
 
 namespace FileRecoveryWizard.myForms
@@ -18,17 +19,18 @@ namespace FileRecoveryWizard.myForms
         public Button btnNext;
         public ImageList imageListTreeView;
         public Logger mylog;
-        public Label lblHeader;
-        public Panel pnlPage;
-        public Panel pnlBottom;
-        public Label lblTrial;
+        /// <summary>
+        /// The title of the current step; the wizard sets it.
+        /// </summary>
+        internal Label lblHeader;
+        private Panel pnlPage;
+        private Panel pnlBottom;
+        private Label lblTrial;
 
         /// <summary>
         /// Raised once when the form is torn down, so pages stop touching their controls.
         /// </summary>
         public event EventHandler dispose;
-
-        private bool disposeRaised = false;
 
         public frmMain()
         {
@@ -76,17 +78,7 @@ namespace FileRecoveryWizard.myForms
                 Color.SlateBlue         // 12 image group
             };
             foreach (Color c in colors)
-            {
-                Bitmap b = new Bitmap(16, 16);
-                using (Graphics g = Graphics.FromImage(b))
-                {
-                    g.Clear(Color.Transparent);
-                    using (Brush br = new SolidBrush(c))
-                        g.FillRectangle(br, 1, 2, 14, 12);
-                    g.DrawRectangle(Pens.Black, 1, 2, 13, 11);
-                }
-                imageListTreeView.Images.Add(b);
-            }
+                imageListTreeView.Images.Add(Resources.Flat(16, 16, c));
 
             lblHeader = new Label();
             lblHeader.Name = "lblHeader";
@@ -108,21 +100,8 @@ namespace FileRecoveryWizard.myForms
             pnlBottom.Dock = DockStyle.Bottom;
             pnlBottom.Height = 46;
 
-            btnBack = new Button();
-            btnBack.Name = "btnBack";
-            btnBack.Text = "< &Back";
-            btnBack.Size = new Size(90, 28);
-            btnBack.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnBack.Location = new Point(ClientSize.Width - 196, 9);
-            btnBack.Click += new EventHandler(btnBack_Click);
-
-            btnNext = new Button();
-            btnNext.Name = "btnNext";
-            btnNext.Text = "&Next >";
-            btnNext.Size = new Size(90, 28);
-            btnNext.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnNext.Location = new Point(ClientSize.Width - 100, 9);
-            btnNext.Click += new EventHandler(btnNext_Click);
+            btnBack = NewButton("btnBack", "< &Back", ClientSize.Width - 196, btnBack_Click);
+            btnNext = NewButton("btnNext", "&Next >", ClientSize.Width - 100, btnNext_Click);
 
             lblTrial = new Label();
             lblTrial.Name = "lblTrial";
@@ -138,6 +117,21 @@ namespace FileRecoveryWizard.myForms
             Controls.Add(pnlPage);
             Controls.Add(pnlBottom);
             Controls.Add(lblHeader);
+        }
+
+        /// <summary>
+        /// A button of the bottom bar at x, kept at the right edge.
+        /// </summary>
+        private static Button NewButton(string name, string text, int x, EventHandler click)
+        {
+            Button b = new Button();
+            b.Name = name;
+            b.Text = text;
+            b.Size = new Size(90, 28);
+            b.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            b.Location = new Point(x, 9);
+            b.Click += click;
+            return b;
         }
 
         private void frmMain_Shown(object sender, EventArgs e)
@@ -182,12 +176,11 @@ namespace FileRecoveryWizard.myForms
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !disposeRaised)
+            EventHandler h = dispose;
+            if (disposing && h != null)
             {
-                disposeRaised = true;
-                EventHandler h = dispose;
-                if (h != null)
-                    h(this, EventArgs.Empty);
+                dispose = null;
+                h(this, EventArgs.Empty);
             }
             base.Dispose(disposing);
         }

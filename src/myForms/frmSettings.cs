@@ -12,13 +12,10 @@ namespace FileRecoveryWizard.myForms
     public class frmSettings : Form
     {
         public TabControl tcSettings;
-        public TabPage tabGeneral;
         public TabPage tabTryOpen;
         public CheckBox chkConfirmScanAbort;
         public TextBox tbTempFolder;
-        public Button btnBrowseTemp;
         public Button btnOK;
-        public Button btnCancel;
 
         public frmSettings()
         {
@@ -36,7 +33,7 @@ namespace FileRecoveryWizard.myForms
             tcSettings.Size = new Size(444, 175);
             tcSettings.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom;
 
-            tabGeneral = new TabPage("General");
+            TabPage tabGeneral = new TabPage("General");
             tabGeneral.Name = "tabGeneral";
             chkConfirmScanAbort = new CheckBox();
             chkConfirmScanAbort.Name = "chkConfirmScanAbort";
@@ -57,7 +54,7 @@ namespace FileRecoveryWizard.myForms
             tbTempFolder.Location = new Point(12, 38);
             tbTempFolder.Size = new Size(310, 20);
             tbTempFolder.Text = Settings.settings.TempFolder;
-            btnBrowseTemp = new Button();
+            Button btnBrowseTemp = new Button();
             btnBrowseTemp.Name = "btnBrowseTemp";
             btnBrowseTemp.Text = Constants.BROWSE_BUTTON_TEXT;
             btnBrowseTemp.Location = new Point(328, 36);
@@ -70,20 +67,9 @@ namespace FileRecoveryWizard.myForms
             tcSettings.TabPages.Add(tabGeneral);
             tcSettings.TabPages.Add(tabTryOpen);
 
-            btnOK = new Button();
-            btnOK.Name = "btnOK";
-            btnOK.Text = "OK";
-            btnOK.Location = new Point(276, 193);
-            btnOK.Size = new Size(85, 27);
-            btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            btnOK = NewButton("btnOK", "OK", 276);
             btnOK.Click += new EventHandler(btnOK_Click);
-
-            btnCancel = new Button();
-            btnCancel.Name = "btnCancel";
-            btnCancel.Text = "Cancel";
-            btnCancel.Location = new Point(367, 193);
-            btnCancel.Size = new Size(85, 27);
-            btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            Button btnCancel = NewButton("btnCancel", "Cancel", 367);
             btnCancel.DialogResult = DialogResult.Cancel;
 
             Controls.Add(tcSettings);
@@ -93,12 +79,28 @@ namespace FileRecoveryWizard.myForms
             CancelButton = btnCancel;
         }
 
+        /// <summary>
+        /// A button of the dialog's bottom row at x, kept at the bottom right.
+        /// </summary>
+        private static Button NewButton(string name, string text, int x)
+        {
+            Button b = new Button();
+            b.Name = name;
+            b.Text = text;
+            b.Location = new Point(x, 193);
+            b.Size = new Size(85, 27);
+            b.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            return b;
+        }
+
         private void btnBrowseTemp_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog d = new FolderBrowserDialog();
-            d.SelectedPath = tbTempFolder.Text;
-            if (d.ShowDialog(this) != DialogResult.OK) return;
-            tbTempFolder.Text = d.SelectedPath;
+            using (FolderBrowserDialog d = new FolderBrowserDialog())
+            {
+                d.SelectedPath = tbTempFolder.Text;
+                if (d.ShowDialog(this) == DialogResult.OK)
+                    tbTempFolder.Text = d.SelectedPath;
+            }
         }
 
         private void btnOK_Click(object sender, EventArgs e)

@@ -1,6 +1,7 @@
 // Stand-in for _explorer.Tree.Node (a node of the outside multi-column tree library's TreeModel).
 // Adding or removing child nodes, or changing Text/Image, tells the model, which tells the views
 // showing it.
+using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
 
@@ -8,7 +9,7 @@ namespace _explorer.Tree
 {
     public class Node
     {
-        private readonly NodeCollection nodes;
+        private readonly Collection<Node> nodes;
         private string text;
         private Image image;
 
@@ -20,7 +21,7 @@ namespace _explorer.Tree
         public Node(string text)
         {
             this.text = text;
-            nodes = new NodeCollection(this);
+            nodes = new OwnedCollection<Node>(Adopt, n => n.Parent = null, NotifyModel);
         }
 
         public string Text
@@ -52,7 +53,9 @@ namespace _explorer.Tree
 
         internal Node Parent { get; set; }
 
-        /// <summary>Set only on the hidden root node of a TreeModel.</summary>
+        /// <summary>
+        /// Set only on the hidden root node of a TreeModel.
+        /// </summary>
         internal TreeModel Owner { get; set; }
 
         internal void NotifyModel()
@@ -64,46 +67,63 @@ namespace _explorer.Tree
                 n.Owner.OnChanged();
         }
 
-        private class NodeCollection : Collection<Node>
+        /// <summary>
+        /// Makes this node the parent of a node added to Nodes, taking it out of its old parent.
+        /// </summary>
+        private void Adopt(Node child)
         {
-            private readonly Node owner;
+            if (child.Parent != null && child.Parent != this)
+                child.Parent.Nodes.Remove(child);
+            child.Parent = this;
+        }
+    }
 
-            public NodeCollection(Node owner)
-            {
-                this.owner = owner;
-            }
+    /// <summary>
+    /// A collection whose items point back at its owner: attach runs for each item put in, detach
+    /// for each item taken out, and changed after every change. Node.Nodes and TreeViewAdv.Columns
+    /// use it.
+    /// </summary>
+    internal class OwnedCollection<T> : Collection<T>
+    {
+        private readonly Action<T> attach;
+        private readonly Action<T> detach;
+        private readonly Action changed;
 
-            protected override void InsertItem(int index, Node item)
-            {
-                if (item.Parent != null && item.Parent != owner)
-                    item.Parent.Nodes.Remove(item);
-                item.Parent = owner;
-                base.InsertItem(index, item);
-                owner.NotifyModel();
-            }
+        public OwnedCollection(Action<T> attach, Action<T> detach, Action changed)
+        {
+            this.attach = attach;
+            this.detach = detach;
+            this.changed = changed;
+        }
 
-            protected override void SetItem(int index, Node item)
-            {
-                this[index].Parent = null;
-                item.Parent = owner;
-                base.SetItem(index, item);
-                owner.NotifyModel();
-            }
+        protected override void InsertItem(int index, T item)
+        {
+            attach(item);
+            base.InsertItem(index, item);
+            changed();
+        }
 
-            protected override void RemoveItem(int index)
-            {
-                this[index].Parent = null;
-                base.RemoveItem(index);
-                owner.NotifyModel();
-            }
+        protected override void SetItem(int index, T item)
+        {
+            detach(this[index]);
+            attach(item);
+            base.SetItem(index, item);
+            changed();
+        }
 
-            protected override void ClearItems()
-            {
-                foreach (Node n in this)
-                    n.Parent = null;
-                base.ClearItems();
-                owner.NotifyModel();
-            }
+        protected override void RemoveItem(int index)
+        {
+            detach(this[index]);
+            base.RemoveItem(index);
+            changed();
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (T item in this)
+                detach(item);
+            base.ClearItems();
+            changed();
         }
     }
 }

@@ -12,7 +12,9 @@ namespace _explorer.Tree.NodeControls
 
         public int LeftMargin { get; set; }
 
-        /// <summary>Name of the model node's property whose value this control shows.</summary>
+        /// <summary>
+        /// Name of the model node's property whose value this control shows.
+        /// </summary>
         public string DataPropertyName { get; set; }
 
         internal object GetValue(object node)
@@ -25,7 +27,9 @@ namespace _explorer.Tree.NodeControls
             return p.GetValue(node, null);
         }
 
-        /// <summary>Width taken in the cell, margin included; -1 means the rest of the cell.</summary>
+        /// <summary>
+        /// Width taken in the cell, margin included; -1 means the rest of the cell.
+        /// </summary>
         internal abstract int GetWidth(object node);
 
         internal abstract void Draw(Graphics g, Rectangle bounds, object node, Font font, Color foreColor);
@@ -46,12 +50,8 @@ namespace _explorer.Tree.NodeControls
             Image img = GetValue(node) as Image;
             if (img == null)
                 return;
-            int x = bounds.Left + LeftMargin;
             int y = bounds.Top + (bounds.Height - img.Height) / 2;
-            Region old = g.Clip;
-            g.SetClip(bounds, System.Drawing.Drawing2D.CombineMode.Intersect);
-            g.DrawImage(img, new Rectangle(x, y, img.Width, img.Height));
-            g.Clip = old;
+            g.DrawImage(img, new Rectangle(bounds.Left + LeftMargin, y, img.Width, img.Height));
         }
     }
 
@@ -61,13 +61,10 @@ namespace _explorer.Tree.NodeControls
 
         public StringTrimming Trimming { get; set; }
 
+        /// <summary>
+        /// Only stored: this stand-in has no incremental search.
+        /// </summary>
         public bool IncrementalSearchEnabled { get; set; }
-
-        internal string GetText(object node)
-        {
-            object v = GetValue(node);
-            return v == null ? string.Empty : v.ToString();
-        }
 
         internal override int GetWidth(object node)
         {
@@ -82,11 +79,21 @@ namespace _explorer.Tree.NodeControls
             TextFormatFlags flags = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
             if (Trimming != StringTrimming.None)
                 flags |= TextFormatFlags.EndEllipsis;
-            if (TextAlign == HorizontalAlignment.Right)
-                flags |= TextFormatFlags.Right;
-            else if (TextAlign == HorizontalAlignment.Center)
-                flags |= TextFormatFlags.HorizontalCenter;
-            TextRenderer.DrawText(g, GetText(node), font, r, foreColor, flags);
+            flags |= AlignmentFlags(TextAlign);
+            object value = GetValue(node);
+            TextRenderer.DrawText(g, value == null ? string.Empty : value.ToString(), font, r, foreColor, flags);
+        }
+
+        /// <summary>
+        /// The TextRenderer flags for a cell's or a column header's alignment.
+        /// </summary>
+        internal static TextFormatFlags AlignmentFlags(HorizontalAlignment align)
+        {
+            if (align == HorizontalAlignment.Right)
+                return TextFormatFlags.Right;
+            if (align == HorizontalAlignment.Center)
+                return TextFormatFlags.HorizontalCenter;
+            return TextFormatFlags.Left;
         }
     }
 }

@@ -1,7 +1,6 @@
-// Stand-in for _explorer.Tree.TreeColumn, its collection and the GridLineStyle/ImageScaleMode
-// enums of the outside multi-column tree library.
+// Stand-in for _explorer.Tree.TreeColumn and the GridLineStyle/ImageScaleMode enums of the outside
+// multi-column tree library.
 using System;
-using System.Collections.ObjectModel;
 using System.Windows.Forms;
 
 namespace _explorer.Tree
@@ -17,7 +16,7 @@ namespace _explorer.Tree
             set
             {
                 header = value;
-                Repaint();
+                UpdateOwner();
             }
         }
 
@@ -27,8 +26,7 @@ namespace _explorer.Tree
             set
             {
                 width = value;
-                if (Owner != null)
-                    Owner.UpdateRows();
+                UpdateOwner();
             }
         }
 
@@ -42,34 +40,10 @@ namespace _explorer.Tree
 
         internal TreeViewAdv Owner { get; set; }
 
-        private void Repaint()
+        private void UpdateOwner()
         {
             if (Owner != null)
-                Owner.Invalidate();
-        }
-    }
-
-    public class TreeColumnCollection : Collection<TreeColumn>
-    {
-        private readonly TreeViewAdv owner;
-
-        internal TreeColumnCollection(TreeViewAdv owner)
-        {
-            this.owner = owner;
-        }
-
-        protected override void InsertItem(int index, TreeColumn item)
-        {
-            item.Owner = owner;
-            base.InsertItem(index, item);
-            owner.UpdateRows();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Owner = null;
-            base.RemoveItem(index);
-            owner.UpdateRows();
+                Owner.UpdateRows();
         }
     }
 
@@ -84,7 +58,9 @@ namespace _explorer.Tree
 
     public enum ImageScaleMode
     {
-        /// <summary>The image is drawn at its own size, cut off at the cell's edge.</summary>
+        /// <summary>
+        /// The image is drawn at its own size, cut off at the cell's edge.
+        /// </summary>
         Clip
     }
 }

@@ -14,7 +14,9 @@ namespace _explorer.Tree
             root.Owner = this;
         }
 
-        /// <summary>The top-level nodes.</summary>
+        /// <summary>
+        /// The top-level nodes.
+        /// </summary>
         public Collection<Node> Nodes
         {
             get { return root.Nodes; }
@@ -25,7 +27,9 @@ namespace _explorer.Tree
             get { return root; }
         }
 
-        /// <summary>Raised when any node of the model is added, removed or changed.</summary>
+        /// <summary>
+        /// Raised when any node of the model is added, removed or changed.
+        /// </summary>
         internal event EventHandler Changed;
 
         internal void OnChanged()

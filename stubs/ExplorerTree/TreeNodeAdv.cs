@@ -17,10 +17,14 @@ namespace _explorer.Tree
             childrenView = new ReadOnlyCollection<TreeNodeAdv>(children);
         }
 
-        /// <summary>The model Node shown by this row; null for the tree's Root.</summary>
+        /// <summary>
+        /// The model Node shown by this row; null for the tree's Root.
+        /// </summary>
         public object Tag { get; private set; }
 
-        /// <summary>The parent row; a top-level row's Parent is the tree's Root.</summary>
+        /// <summary>
+        /// The parent row; a top-level row's Parent is the tree's Root.
+        /// </summary>
         public TreeNodeAdv Parent { get; internal set; }
 
         public ReadOnlyCollection<TreeNodeAdv> Children
@@ -40,7 +44,9 @@ namespace _explorer.Tree
             }
         }
 
-        /// <summary>Expands this row and every row below it.</summary>
+        /// <summary>
+        /// Expands this row and every row below it.
+        /// </summary>
         public void ExpandAll()
         {
             SetExpanded(this);
@@ -56,7 +62,9 @@ namespace _explorer.Tree
 
         internal bool IsExpanded { get; set; }
 
-        /// <summary>0 for a top-level row.</summary>
+        /// <summary>
+        /// 0 for a top-level row.
+        /// </summary>
         internal int Level
         {
             get

@@ -1,7 +1,8 @@
 // Stand-in for _explorer.Tree.TreeViewAdv (the outside library's multi-column tree view): an
 // owner-drawn control with a column header row, one row per visible node (indent, expand glyph,
 // icon and text in the first column, the other columns' values after it), full-row selection,
-// grid lines and scroll bars. It follows changes of the TreeModel it shows.
+// grid lines and scroll bars. It follows changes of the TreeModel it shows. A click selects a row,
+// a click on the +/- glyph expands or collapses it.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,7 +16,7 @@ namespace _explorer.Tree
     {
         private const int Indent = 16;
 
-        private readonly TreeColumnCollection columns;
+        private readonly Collection<TreeColumn> columns;
         private readonly Collection<NodeControl> nodeControls = new Collection<NodeControl>();
         private readonly TreeNodeAdv root;
         private readonly List<TreeNodeAdv> rows = new List<TreeNodeAdv>();
@@ -27,8 +28,6 @@ namespace _explorer.Tree
         private BorderStyle borderStyle = BorderStyle.None;
         private int rowHeight = 16;
         private GridLineStyle gridLineStyle;
-        private bool useColumns;
-        private bool fullRowSelect;
         private Color lineColor = SystemColors.ControlDark;
 
         public TreeViewAdv()
@@ -36,7 +35,7 @@ namespace _explorer.Tree
             SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint
                 | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
             BackColor = SystemColors.Window;
-            columns = new TreeColumnCollection(this);
+            columns = new OwnedCollection<TreeColumn>(c => c.Owner = this, c => c.Owner = null, UpdateRows);
             root = new TreeNodeAdv(this, null);
             root.IsExpanded = true;
             vScroll.Visible = false;
@@ -49,7 +48,7 @@ namespace _explorer.Tree
 
         public event EventHandler SelectionChanged;
 
-        public TreeColumnCollection Columns
+        public Collection<TreeColumn> Columns
         {
             get { return columns; }
         }
@@ -75,7 +74,9 @@ namespace _explorer.Tree
             }
         }
 
-        /// <summary>The hidden row above the top-level rows; its Tag is null.</summary>
+        /// <summary>
+        /// The hidden row above the top-level rows; its Tag is null.
+        /// </summary>
         public TreeNodeAdv Root
         {
             get { return root; }
@@ -118,25 +119,15 @@ namespace _explorer.Tree
             }
         }
 
-        public bool UseColumns
-        {
-            get { return useColumns; }
-            set
-            {
-                useColumns = value;
-                UpdateRows();
-            }
-        }
+        /// <summary>
+        /// Only stored: the columns and their header row are always shown.
+        /// </summary>
+        public bool UseColumns { get; set; }
 
-        public bool FullRowSelect
-        {
-            get { return fullRowSelect; }
-            set
-            {
-                fullRowSelect = value;
-                Invalidate();
-            }
-        }
+        /// <summary>
+        /// Only stored: a selected row is always highlighted across its full width.
+        /// </summary>
+        public bool FullRowSelect { get; set; }
 
         public GridLineStyle GridLineStyle
         {
@@ -158,22 +149,32 @@ namespace _explorer.Tree
             }
         }
 
-        /// <summary>Only stored: this stand-in has no drag and drop.</summary>
+        /// <summary>
+        /// Only stored: this stand-in has no drag and drop.
+        /// </summary>
         public Color DragDropMarkColor { get; set; }
 
-        /// <summary>Only stored: this stand-in shows no node tool tips.</summary>
+        /// <summary>
+        /// Only stored: this stand-in shows no node tool tips.
+        /// </summary>
         public object DefaultToolTipProvider { get; set; }
 
-        /// <summary>Only stored: this stand-in shows no node tool tips.</summary>
+        /// <summary>
+        /// Only stored: this stand-in shows no node tool tips.
+        /// </summary>
         public bool ShowNodeToolTips { get; set; }
 
-        /// <summary>Expands every row.</summary>
+        /// <summary>
+        /// Expands every row.
+        /// </summary>
         public void ExpandAll()
         {
             root.ExpandAll();
         }
 
-        /// <summary>The row showing this model node, or null.</summary>
+        /// <summary>
+        /// The row showing this model node, or null.
+        /// </summary>
         public TreeNodeAdv FindNodeByTag(object tag)
         {
             Node n = tag as Node;
@@ -192,16 +193,13 @@ namespace _explorer.Tree
 
         private void model_Changed(object sender, EventArgs e)
         {
-            if (InvokeRequired)
-            {
-                BeginInvoke(new MethodInvoker(SyncWithModel));
-                return;
-            }
             SyncWithModel();
         }
 
-        /// <summary>Rebuilds the rows from the model, keeping the rows (and their expanded state)
-        /// of nodes that are still there.</summary>
+        /// <summary>
+        /// Rebuilds the rows from the model, keeping the rows (and their expanded state) of nodes
+        /// that are still there.
+        /// </summary>
         private void SyncWithModel()
         {
             Dictionary<Node, TreeNodeAdv> old = byNode;
@@ -232,7 +230,9 @@ namespace _explorer.Tree
             }
         }
 
-        /// <summary>Recomputes the visible rows and scroll bars and repaints.</summary>
+        /// <summary>
+        /// Recomputes the visible rows and scroll bars and repaints.
+        /// </summary>
         internal void UpdateRows()
         {
             rows.Clear();
@@ -289,15 +289,13 @@ namespace _explorer.Tree
 
         private int HeaderHeight
         {
-            get { return useColumns ? Math.Max(rowHeight, Font.Height + 4) + 2 : 0; }
+            get { return Math.Max(rowHeight, Font.Height + 4) + 2; }
         }
 
         private int ContentWidth
         {
             get
             {
-                if (!useColumns)
-                    return 0;
                 int w = 0;
                 foreach (TreeColumn c in columns)
                     w += c.Width;
@@ -305,7 +303,9 @@ namespace _explorer.Tree
             }
         }
 
-        /// <summary>The area below the header and inside border and scroll bars.</summary>
+        /// <summary>
+        /// The area below the header and inside border and scroll bars.
+        /// </summary>
         private Rectangle RowsArea
         {
             get
@@ -373,15 +373,12 @@ namespace _explorer.Tree
             UpdateRows();
         }
 
-        /// <summary>Left and width of each column, in content coordinates (x 0 = first column).</summary>
-        private List<Rectangle> ColumnSpans(int viewWidth)
+        /// <summary>
+        /// Left and width of each column, in content coordinates (x 0 = first column).
+        /// </summary>
+        private List<Rectangle> ColumnSpans()
         {
             List<Rectangle> spans = new List<Rectangle>();
-            if (!useColumns)
-            {
-                spans.Add(new Rectangle(0, 0, viewWidth, 0));
-                return spans;
-            }
             int x = 0;
             foreach (TreeColumn c in columns)
             {
@@ -391,13 +388,6 @@ namespace _explorer.Tree
             return spans;
         }
 
-        private int ColumnIndexOf(NodeControl nc)
-        {
-            if (!useColumns)
-                return 0;
-            return nc.ParentColumn == null ? -1 : columns.IndexOf(nc.ParentColumn);
-        }
-
         // ----- painting -----
 
         protected override void OnPaint(PaintEventArgs e)
@@ -405,11 +395,9 @@ namespace _explorer.Tree
             Graphics g = e.Graphics;
             g.Clear(BackColor);
             Rectangle area = RowsArea;
-            List<Rectangle> spans = ColumnSpans(area.Width);
+            List<Rectangle> spans = ColumnSpans();
             int x0 = area.Left - hScroll.Value;
-
-            if (useColumns)
-                PaintHeader(g, area, spans, x0);
+            PaintHeader(g, area, spans, x0);
 
             g.SetClip(area);
             int first = vScroll.Value;
@@ -419,7 +407,7 @@ namespace _explorer.Tree
                 for (int i = first; i < rows.Count && y < area.Bottom; i++, y += rowHeight)
                     PaintRow(g, rows[i], new Rectangle(area.Left, y, area.Width, rowHeight), spans, x0, gridPen);
 
-                if ((gridLineStyle & GridLineStyle.Vertical) != 0 && useColumns)
+                if ((gridLineStyle & GridLineStyle.Vertical) != 0)
                 {
                     int bottom = Math.Min(area.Bottom, y);
                     foreach (Rectangle s in spans)
@@ -431,10 +419,7 @@ namespace _explorer.Tree
             if (borderStyle != BorderStyle.None)
                 ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
             if (vScroll.Visible && hScroll.Visible)
-            {
-                using (Brush b = new SolidBrush(SystemColors.Control))
-                    g.FillRectangle(b, hScroll.Right, vScroll.Bottom, vScroll.Width, hScroll.Height);
-            }
+                g.FillRectangle(SystemBrushes.Control, hScroll.Right, vScroll.Bottom, vScroll.Width, hScroll.Height);
         }
 
         private void PaintHeader(Graphics g, Rectangle area, List<Rectangle> spans, int x0)
@@ -442,19 +427,14 @@ namespace _explorer.Tree
             int b = BorderWidth;
             Rectangle headerArea = new Rectangle(area.Left, b, area.Width, HeaderHeight);
             g.SetClip(headerArea);
-            using (Brush back = new SolidBrush(SystemColors.Control))
-                g.FillRectangle(back, headerArea);
+            g.FillRectangle(SystemBrushes.Control, headerArea);
             for (int i = 0; i < columns.Count; i++)
             {
                 TreeColumn c = columns[i];
                 Rectangle r = new Rectangle(x0 + spans[i].Left, b, spans[i].Width, HeaderHeight);
                 ControlPaint.DrawBorder3D(g, r, Border3DStyle.Etched, Border3DSide.Right | Border3DSide.Bottom);
                 TextFormatFlags flags = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter
-                    | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix;
-                if (c.TextAlign == HorizontalAlignment.Right)
-                    flags |= TextFormatFlags.Right;
-                else if (c.TextAlign == HorizontalAlignment.Center)
-                    flags |= TextFormatFlags.HorizontalCenter;
+                    | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | NodeTextBox.AlignmentFlags(c.TextAlign);
                 Rectangle tr = new Rectangle(r.Left + 4, r.Top, r.Width - 8, r.Height - 1);
                 TextRenderer.DrawText(g, c.Header, Font, tr, SystemColors.ControlText, flags);
             }
@@ -465,15 +445,12 @@ namespace _explorer.Tree
         {
             object node = row.Tag;
             bool selected = row == selectedNode;
-            Color back = Focused ? SystemColors.Highlight : SystemColors.ControlDark;
             Color fore = selected ? SystemColors.HighlightText : ForeColor;
             int contentRight = x0 + (spans.Count > 0 ? spans[spans.Count - 1].Right : 0);
+            int right = Math.Max(contentRight, rowRect.Right);
 
-            if (selected && fullRowSelect)
-            {
-                using (Brush b = new SolidBrush(back))
-                    g.FillRectangle(b, new Rectangle(x0, rowRect.Top, Math.Max(contentRight, rowRect.Right) - x0, rowRect.Height));
-            }
+            if (selected)
+                g.FillRectangle(SystemBrushes.Highlight, new Rectangle(x0, rowRect.Top, right - x0, rowRect.Height));
 
             for (int ci = 0; ci < spans.Count; ci++)
             {
@@ -492,25 +469,19 @@ namespace _explorer.Tree
                 g.SetClip(Rectangle.Intersect(cell, rowRect), System.Drawing.Drawing2D.CombineMode.Intersect);
                 foreach (NodeControl nc in nodeControls)
                 {
-                    if (ColumnIndexOf(nc) != ci)
+                    if (nc.ParentColumn != columns[ci])
                         continue;
                     int w = nc.GetWidth(node);
                     if (w < 0)
                         w = Math.Max(0, cell.Right - x);
-                    Rectangle bounds = new Rectangle(x, cell.Top, w, cell.Height);
-                    if (selected && !fullRowSelect && ci == 0 && nc is NodeTextBox)
-                    {
-                        using (Brush b = new SolidBrush(back))
-                            g.FillRectangle(b, bounds);
-                    }
-                    nc.Draw(g, bounds, node, Font, selected && (fullRowSelect || (ci == 0 && nc is NodeTextBox)) ? fore : ForeColor);
+                    nc.Draw(g, new Rectangle(x, cell.Top, w, cell.Height), node, Font, fore);
                     x += w;
                 }
                 g.Clip = old;
             }
 
             if ((gridLineStyle & GridLineStyle.Horizontal) != 0)
-                g.DrawLine(gridPen, x0, rowRect.Bottom - 1, Math.Max(contentRight, rowRect.Right), rowRect.Bottom - 1);
+                g.DrawLine(gridPen, x0, rowRect.Bottom - 1, right, rowRect.Bottom - 1);
         }
 
         private void PaintGlyph(Graphics g, Rectangle r, bool expanded)
@@ -525,7 +496,7 @@ namespace _explorer.Tree
                 g.DrawLine(SystemPens.ControlText, cx, box.Top + 2, cx, box.Bottom - 2);
         }
 
-        // ----- mouse and keyboard -----
+        // ----- mouse -----
 
         private TreeNodeAdv RowAt(int y)
         {
@@ -544,14 +515,6 @@ namespace _explorer.Tree
             return x >= glyphX && x < glyphX + Indent;
         }
 
-        private void Toggle(TreeNodeAdv row)
-        {
-            if (row.children.Count == 0)
-                return;
-            row.IsExpanded = !row.IsExpanded;
-            UpdateRows();
-        }
-
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
@@ -560,17 +523,12 @@ namespace _explorer.Tree
             if (row == null || e.X >= RowsArea.Right)
                 return;
             if (e.Button == MouseButtons.Left && OnGlyph(row, e.X))
-                Toggle(row);
+            {
+                row.IsExpanded = !row.IsExpanded;
+                UpdateRows();
+            }
             else if (e.Button == MouseButtons.Left || e.Button == MouseButtons.Right)
                 SelectedNode = row;
-        }
-
-        protected override void OnMouseDoubleClick(MouseEventArgs e)
-        {
-            base.OnMouseDoubleClick(e);
-            TreeNodeAdv row = RowAt(e.Y);
-            if (row != null && e.Button == MouseButtons.Left && !OnGlyph(row, e.X))
-                Toggle(row);
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
@@ -578,61 +536,6 @@ namespace _explorer.Tree
             base.OnMouseWheel(e);
             if (vScroll.Visible)
                 SetTopRow(vScroll.Value - e.Delta / 120 * 3);
-        }
-
-        protected override bool IsInputKey(Keys keyData)
-        {
-            switch (keyData)
-            {
-                case Keys.Up:
-                case Keys.Down:
-                case Keys.Left:
-                case Keys.Right:
-                    return true;
-            }
-            return base.IsInputKey(keyData);
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (rows.Count == 0)
-                return;
-            int index = selectedNode == null ? -1 : rows.IndexOf(selectedNode);
-            switch (e.KeyCode)
-            {
-                case Keys.Up:
-                    SelectedNode = rows[Math.Max(0, index - 1)];
-                    break;
-                case Keys.Down:
-                    SelectedNode = rows[Math.Min(rows.Count - 1, index + 1)];
-                    break;
-                case Keys.Left:
-                    if (selectedNode != null && selectedNode.IsExpanded && selectedNode.children.Count > 0)
-                        Toggle(selectedNode);
-                    else if (selectedNode != null && selectedNode.Parent != root)
-                        SelectedNode = selectedNode.Parent;
-                    break;
-                case Keys.Right:
-                    if (selectedNode != null && !selectedNode.IsExpanded)
-                        Toggle(selectedNode);
-                    break;
-                default:
-                    return;
-            }
-            e.Handled = true;
-        }
-
-        protected override void OnGotFocus(EventArgs e)
-        {
-            base.OnGotFocus(e);
-            Invalidate();
-        }
-
-        protected override void OnLostFocus(EventArgs e)
-        {
-            base.OnLostFocus(e);
-            Invalidate();
         }
     }
 }

@@ -10,7 +10,6 @@ namespace FileRescueLib
     public enum DriveType
     {
         FIXED,
-        REMOVABLE,
         CD_ROM,
         IMAGE
     }
@@ -39,11 +38,26 @@ namespace FileRescueLib
         public DriveType LocalDriveType { get; internal set; }
 
         [DisplayName("File System")]
-        public string FileSystemType { get; internal set; }
+        public virtual string FileSystemType { get; internal set; }
 
         public virtual string GetDriveName()
         {
             return Name;
+        }
+
+        /// <summary>The name of the file system of the volume at offset in the file ("FAT16",
+        /// "FAT32", "NTFS"), or "" when none is found there.</summary>
+        internal static string ReadFileSystemType(string path, long offset, long length)
+        {
+            try
+            {
+                TestEDT.FileSystem fs = TestEDT.FileSystem.GetFileSystem(path, offset, length);
+                return fs is UnknownFS ? "" : fs.FileSystemName;
+            }
+            catch (Exception)
+            {
+                return "";
+            }
         }
     }
 
@@ -119,10 +133,23 @@ namespace FileRescueLib
 
     public class ImageDrive : Drive
     {
+        private string fileSystemType;
+
         public ImageDrive()
         {
             LocalDriveType = DriveType.IMAGE;
-            FileSystemType = "";
+        }
+
+        /// <summary>Read from the image's volume (at its start) when first asked.</summary>
+        [DisplayName("File System")]
+        public override string FileSystemType
+        {
+            get
+            {
+                if (fileSystemType == null)
+                    fileSystemType = ReadFileSystemType(Name, 0, (long)Size);
+                return fileSystemType;
+            }
         }
 
         public override string GetDriveName()

@@ -37,16 +37,9 @@ namespace FileRescueLib
                 }
                 catch (IOException) { }
                 catch (UnauthorizedAccessException) { }
+                // A disk without partitions may be one bare volume.
                 if (disk.GetPartitionDrives().Count == 0 && disk.Size > 0)
-                {
-                    // A disk without partitions may be one bare volume.
-                    try
-                    {
-                        string name = TestEDT.FileSystem.GetFileSystem(disk.Name, 0, (long)disk.Size).FileSystemName;
-                        if (name != "Unknown") disk.FileSystemType = name;
-                    }
-                    catch (Exception) { }
-                }
+                    disk.FileSystemType = Drive.ReadFileSystemType(disk.Name, 0, (long)disk.Size);
                 phisicalDrives.Add(disk);
             }
         }

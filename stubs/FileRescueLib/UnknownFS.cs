@@ -19,7 +19,6 @@ namespace FileRescueLib
 
         public override Dictionary<ulong, FileInformation> GetFiles()
         {
-            ResetElements();
             return new Dictionary<ulong, FileInformation>();
         }
 

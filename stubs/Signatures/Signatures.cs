@@ -1,6 +1,5 @@
 // Stand-in for the outside signature library BraviRex.Signatures (no registry serves it): the
 // file signatures the full scan searches for, with how each format's size is found.
-using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -29,7 +28,6 @@ namespace BraviRex.Signatures
         {
             /// <summary>With the leading dot, ".jpg".</summary>
             public string extension;
-            public string description;
             /// <summary>The bytes a file of this type starts with.</summary>
             public byte[] header;
             public SizeMethod sizeMethod;
@@ -37,10 +35,9 @@ namespace BraviRex.Signatures
             public ulong maxSize;
             public bool Enabled { get; set; }
 
-            public FileSignatures(string extension, string description, byte[] header, SizeMethod sizeMethod, ulong maxSize)
+            public FileSignatures(string extension, byte[] header, SizeMethod sizeMethod, ulong maxSize)
             {
                 this.extension = extension;
-                this.description = description;
                 this.header = header;
                 this.sizeMethod = sizeMethod;
                 this.maxSize = maxSize;
@@ -55,12 +52,12 @@ namespace BraviRex.Signatures
         {
             const ulong MiB = 1024UL * 1024UL;
             Dictionary<int, FileSignatures> list = new Dictionary<int, FileSignatures>();
-            list.Add(1, new FileSignatures(".jpg", "JPEG image", new byte[] { 0xFF, 0xD8, 0xFF }, SizeMethod.JpegMarkers, 64 * MiB));
-            list.Add(2, new FileSignatures(".png", "PNG image", new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, SizeMethod.PngChunks, 256 * MiB));
-            list.Add(3, new FileSignatures(".gif", "GIF image", Encoding.ASCII.GetBytes("GIF8"), SizeMethod.GifBlocks, 64 * MiB));
-            list.Add(4, new FileSignatures(".bmp", "BMP image", Encoding.ASCII.GetBytes("BM"), SizeMethod.BmpHeader, 256 * MiB));
-            list.Add(5, new FileSignatures(".pdf", "PDF document", Encoding.ASCII.GetBytes("%PDF-"), SizeMethod.PdfEof, 512 * MiB));
-            list.Add(6, new FileSignatures(".zip", "ZIP archive", new byte[] { 0x50, 0x4B, 0x03, 0x04 }, SizeMethod.ZipEndRecord, 1024 * MiB));
+            list.Add(1, new FileSignatures(".jpg", new byte[] { 0xFF, 0xD8, 0xFF }, SizeMethod.JpegMarkers, 64 * MiB));
+            list.Add(2, new FileSignatures(".png", new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, SizeMethod.PngChunks, 256 * MiB));
+            list.Add(3, new FileSignatures(".gif", Encoding.ASCII.GetBytes("GIF8"), SizeMethod.GifBlocks, 64 * MiB));
+            list.Add(4, new FileSignatures(".bmp", Encoding.ASCII.GetBytes("BM"), SizeMethod.BmpHeader, 256 * MiB));
+            list.Add(5, new FileSignatures(".pdf", Encoding.ASCII.GetBytes("%PDF-"), SizeMethod.PdfEof, 512 * MiB));
+            list.Add(6, new FileSignatures(".zip", new byte[] { 0x50, 0x4B, 0x03, 0x04 }, SizeMethod.ZipEndRecord, 1024 * MiB));
             return list;
         }
     }

@@ -12,25 +12,28 @@ namespace TestEDT
     public abstract class FatFileSystem : FileSystem
     {
         private const int MaxDepth = 64;
+        /// <summary>The root folder's id; no directory entry lies at volume offset 0.</summary>
+        private const ulong RootId = IdBase;
 
-        internal int fatBits;
-        internal uint reservedSectors;
-        internal uint numberOfFats;
-        internal uint fatSectors;
-        internal uint rootEntries;
-        internal uint rootCluster;
-        internal uint clusterCount;
-        internal string bootLabel = "";
+        /// <summary>12, 16 or 32.</summary>
+        protected int fatBits;
+        private uint reservedSectors;
+        private uint numberOfFats;
+        private uint fatSectors;
+        private uint rootEntries;
+        private uint rootCluster;
+        private uint clusterCount;
+        private string bootLabel = "";
 
-        private readonly object fatLock = new object();
-        private uint[] fat;
-        private string volumeLabel;
+        /// <summary>The first FAT, read once.</summary>
+        private readonly Lazy<uint[]> fat;
         private HashSet<uint> dirClustersSeen;
         private Dictionary<ulong, FileInformation> result;
 
         internal FatFileSystem(string path, long offset, long length)
             : base(path, offset, length)
         {
+            fat = new Lazy<uint[]>(ReadFat);
         }
 
         /// <summary>Reads the BPB; null when it is not a FAT one.</summary>
@@ -52,8 +55,7 @@ namespace TestEDT
             }
             uint fatSz16 = BitConverter.ToUInt16(boot, 0x16);
             uint fatSz = fatSz16 != 0 ? fatSz16 : BitConverter.ToUInt32(boot, 0x24);
-            if ((bps != 512 && bps != 1024 && bps != 2048 && bps != 4096) || spc == 0 || (spc & (spc - 1)) != 0
-                || reserved == 0 || fats == 0 || totSec == 0 || fatSz == 0)
+            if (!IsGeometry(bps, spc) || reserved == 0 || fats == 0 || totSec == 0 || fatSz == 0)
             {
                 return null;
             }
@@ -96,11 +98,6 @@ namespace TestEDT
             return fs;
         }
 
-        private long ClusterBytes
-        {
-            get { return (long)BytesPerSector * SectorsInCluster; }
-        }
-
         private long ClusterPosition(uint cluster)
         {
             return ((long)FirstDataSector + (long)(cluster - 2) * SectorsInCluster) * BytesPerSector;
@@ -116,42 +113,36 @@ namespace TestEDT
             return fatBits == 12 ? value >= 0xFF8 : fatBits == 16 ? value >= 0xFFF8 : value >= 0x0FFFFFF8;
         }
 
-        /// <summary>The first FAT, read once.</summary>
         private uint[] Fat
         {
-            get
+            get { return fat.Value; }
+        }
+
+        private uint[] ReadFat()
+        {
+            var raw = ReadBytes((long)reservedSectors * BytesPerSector, (int)(fatSectors * BytesPerSector));
+            var entries = new uint[clusterCount + 2];
+            for (uint i = 0; i < entries.Length; i++)
             {
-                lock (fatLock)
+                if (fatBits == 12)
                 {
-                    if (fat == null)
-                    {
-                        var raw = ReadBytes((long)reservedSectors * BytesPerSector, (int)(fatSectors * BytesPerSector));
-                        var entries = new uint[clusterCount + 2];
-                        for (uint i = 0; i < entries.Length; i++)
-                        {
-                            if (fatBits == 12)
-                            {
-                                int at = (int)(i * 3 / 2);
-                                if (at + 1 >= raw.Length) break;
-                                uint v = (uint)(raw[at] | (raw[at + 1] << 8));
-                                entries[i] = (i & 1) == 0 ? v & 0xFFF : v >> 4;
-                            }
-                            else if (fatBits == 16)
-                            {
-                                if (i * 2 + 1 >= raw.Length) break;
-                                entries[i] = BitConverter.ToUInt16(raw, (int)(i * 2));
-                            }
-                            else
-                            {
-                                if (i * 4 + 3 >= raw.Length) break;
-                                entries[i] = BitConverter.ToUInt32(raw, (int)(i * 4)) & 0x0FFFFFFF;
-                            }
-                        }
-                        fat = entries;
-                    }
-                    return fat;
+                    int at = (int)(i * 3 / 2);
+                    if (at + 1 >= raw.Length) break;
+                    uint v = (uint)(raw[at] | (raw[at + 1] << 8));
+                    entries[i] = (i & 1) == 0 ? v & 0xFFF : v >> 4;
+                }
+                else if (fatBits == 16)
+                {
+                    if (i * 2 + 1 >= raw.Length) break;
+                    entries[i] = BitConverter.ToUInt16(raw, (int)(i * 2));
+                }
+                else
+                {
+                    if (i * 4 + 3 >= raw.Length) break;
+                    entries[i] = BitConverter.ToUInt32(raw, (int)(i * 4)) & 0x0FFFFFFF;
                 }
             }
+            return entries;
         }
 
         /// <summary>The cluster chain from start (loops and bad values end it).</summary>
@@ -202,46 +193,23 @@ namespace TestEDT
             return free * (ulong)ClusterBytes;
         }
 
+        /// <summary>The label entry of the root folder, else the boot sector's label.</summary>
         public override string VolumeLabel
         {
             get
             {
-                if (volumeLabel == null)
+                var root = ReadDirectory(RootRegions()).Data;
+                for (int i = 0; i + 32 <= root.Length && root[i] != 0; i += 32)
                 {
-                    string label = null;
-                    var root = ReadDirectory(RootRegions(), true);
-                    for (int i = 0; i + 32 <= root.Data.Length; i += 32)
+                    byte attr = root[i + 11];
+                    if (root[i] != 0xE5 && attr != 0x0F && (attr & 0x08) != 0)
                     {
-                        byte first = root.Data[i];
-                        if (first == 0)
-                        {
-                            break;
-                        }
-                        byte attr = root.Data[i + 11];
-                        if (first != 0xE5 && attr != 0x0F && (attr & 0x08) != 0)
-                        {
-                            label = Encoding.ASCII.GetString(root.Data, i, 11).TrimEnd(' ', '\0');
-                            break;
-                        }
+                        return Encoding.ASCII.GetString(root, i, 11).TrimEnd(' ', '\0');
                     }
-                    if (label == null)
-                    {
-                        label = bootLabel.TrimEnd(' ', '\0');
-                        if (label == "NO NAME")
-                        {
-                            label = "";
-                        }
-                    }
-                    volumeLabel = label;
                 }
-                return volumeLabel;
+                string label = bootLabel.TrimEnd(' ', '\0');
+                return label == "NO NAME" ? "" : label;
             }
-        }
-
-        /// <summary>The root folder's id; no directory entry lies at volume offset 0.</summary>
-        private ulong RootId
-        {
-            get { return IdBase; }
         }
 
         /// <summary>A directory's bytes and, for each 32-byte entry, its volume byte offset.</summary>
@@ -270,7 +238,8 @@ namespace TestEDT
             return regions;
         }
 
-        private DirData ReadDirectory(List<KeyValuePair<long, long>> regions, bool untilEnd)
+        /// <summary>Reads the regions in turn, up to the one holding the end-of-directory entry.</summary>
+        private DirData ReadDirectory(List<KeyValuePair<long, long>> regions)
         {
             var data = new MemoryStream();
             var positions = new List<long>();
@@ -282,7 +251,7 @@ namespace TestEDT
                 {
                     positions.Add(r.Key + i);
                 }
-                if (untilEnd && EndsDirectory(bytes))
+                if (EndsDirectory(bytes))
                 {
                     break;
                 }
@@ -311,17 +280,17 @@ namespace TestEDT
             {
                 dirClustersSeen.Add(rootCluster);
             }
-            ScanDirectory(ReadDirectory(RootRegions(), true), null, false, 0);
+            ScanDirectory(ReadDirectory(RootRegions()), RootId, false, 0);
             var found = result;
             result = null;
             dirClustersSeen = null;
+            LinkTree(found, RootId);
             return found;
         }
 
-        /// <summary>Lists a directory's entries under parent (null: the root).</summary>
-        private void ScanDirectory(DirData dir, FileInformation parent, bool deletedParent, int depth)
+        /// <summary>Lists a directory's entries under the folder parentId, then its subfolders'.</summary>
+        private void ScanDirectory(DirData dir, ulong parentId, bool deletedParent, int depth)
         {
-            ulong parentId = parent == null ? RootId : parent.FileReference;
             var lfn = new List<int>();
             var subfolders = new List<FileInformation>();
             var data = dir.Data;
@@ -356,31 +325,13 @@ namespace TestEDT
                     continue;
                 }
                 bool isFolder = (attr & 0x10) != 0;
-                uint cluster = BitConverter.ToUInt16(data, i + 26);
-                if (fatBits == 32)
-                {
-                    cluster |= (uint)BitConverter.ToUInt16(data, i + 20) << 16;
-                }
-                var info = new FileInformation
-                {
-                    FileReference = IdBase + (ulong)(dir.Positions[i / 32] / 32),
-                    ParentDirectoryID = parentId,
-                    Name = name,
-                    Extension = isFolder ? "" : ExtensionOf(name),
-                    IsFile = !isFolder,
-                    IsDeleted = deleted || deletedParent,
-                    Size = isFolder ? 0 : BitConverter.ToUInt32(data, i + 28),
-                    FirstCluster = cluster
-                };
+                var info = NewElement(IdBase + (ulong)(dir.Positions[i / 32] / 32), parentId, name, isFolder,
+                    deleted || deletedParent, BitConverter.ToUInt32(data, i + 28), StartCluster(data, i));
                 if (result.ContainsKey(info.FileReference))
                 {
                     continue;
                 }
                 result.Add(info.FileReference, info);
-                if (parent != null)
-                {
-                    parent.ReservedFilesInFolder.Add(info.FileReference);
-                }
                 CountElement();
                 if (isFolder)
                 {
@@ -396,7 +347,7 @@ namespace TestEDT
                 var sub = FolderData(folder);
                 if (sub != null)
                 {
-                    ScanDirectory(sub, folder, folder.IsDeleted, depth + 1);
+                    ScanDirectory(sub, folder.FileReference, folder.IsDeleted, depth + 1);
                 }
             }
         }
@@ -422,7 +373,7 @@ namespace TestEDT
                     }
                     regions.Add(new KeyValuePair<long, long>(ClusterPosition(c), ClusterBytes));
                 }
-                return ReadDirectory(regions, true);
+                return ReadDirectory(regions);
             }
             if (table[start] != 0)
             {
@@ -434,12 +385,7 @@ namespace TestEDT
             {
                 return null;
             }
-            uint self = BitConverter.ToUInt16(head, 26);
-            if (fatBits == 32)
-            {
-                self |= (uint)BitConverter.ToUInt16(head, 20) << 16;
-            }
-            if (self != start)
+            if (StartCluster(head, 0) != start)
             {
                 return null;
             }
@@ -452,7 +398,18 @@ namespace TestEDT
                     break;
                 }
             }
-            return ReadDirectory(regions, true);
+            return ReadDirectory(regions);
+        }
+
+        /// <summary>The first cluster of the directory entry at (its high word only on FAT32).</summary>
+        private uint StartCluster(byte[] data, int at)
+        {
+            uint cluster = BitConverter.ToUInt16(data, at + 26);
+            if (fatBits == 32)
+            {
+                cluster |= (uint)BitConverter.ToUInt16(data, at + 20) << 16;
+            }
+            return cluster;
         }
 
         private static string ShortName(byte[] data, int at, bool deleted)

@@ -11,16 +11,17 @@ namespace TestEDT
         /// <summary>Ids of scanned elements are this and above; lower ids belong to the explorer.</summary>
         public const ulong IdBase = 1UL << 32;
 
+        /// <summary>The disk or image file, and the volume's byte offset in it.</summary>
+        private readonly string path;
+        private readonly long offset;
+
         protected FileSystem(string path, long offset, long length)
         {
-            Path = path;
-            Offset = offset;
+            this.path = path;
+            this.offset = offset;
             Length = length;
         }
 
-        public string Path { get; private set; }
-        /// <summary>Byte offset of the volume in the file at Path.</summary>
-        public long Offset { get; private set; }
         /// <summary>Length of the volume in bytes.</summary>
         public long Length { get; private set; }
         public uint BytesPerSector { get; set; }
@@ -28,6 +29,12 @@ namespace TestEDT
         public ulong TotalSectors { get; set; }
         /// <summary>Sector (from the volume start) where cluster data starts: FAT's cluster 2, NTFS's cluster 0.</summary>
         public ulong FirstDataSector { get; set; }
+
+        /// <summary>Bytes in a cluster.</summary>
+        protected long ClusterBytes
+        {
+            get { return (long)BytesPerSector * SectorsInCluster; }
+        }
 
         private long totalElements;
         /// <summary>Elements found so far by GetFiles; read by the UI while the scan runs.</summary>
@@ -44,21 +51,15 @@ namespace TestEDT
             System.Threading.Interlocked.Exchange(ref totalElements, 0);
         }
 
-        /// <summary>"FAT16", "FAT32", "NTFS" or "Unknown".</summary>
+        /// <summary>"FAT12", "FAT16", "FAT32", "NTFS" or "Unknown".</summary>
         public abstract string FileSystemName { get; }
         public virtual string VolumeLabel { get { return ""; } }
 
         /// <summary>Reads the boot sector at offset and returns NTFS, FAT32, FAT16 or UnknownFS.</summary>
         public static FileSystem GetFileSystem(string path, long offset, long length)
         {
-            var boot = new byte[512];
-            int got;
-            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                fs.Seek(offset, SeekOrigin.Begin);
-                got = ReadFully(fs, boot, 0, boot.Length);
-            }
-            if (got == boot.Length)
+            var boot = ReadAt(path, offset, 512);
+            if (boot.Length == 512)
             {
                 if (System.Text.Encoding.ASCII.GetString(boot, 3, 8) == "NTFS    ")
                 {
@@ -78,6 +79,14 @@ namespace TestEDT
                 }
             }
             return new FileRescueLib.UnknownFS(path, offset, length);
+        }
+
+        /// <summary>True for 512 to 4096 bytes per sector and a power of two sectors per cluster,
+        /// as a boot sector of a real volume gives them.</summary>
+        protected static bool IsGeometry(uint bytesPerSector, uint sectorsInCluster)
+        {
+            return (bytesPerSector == 512 || bytesPerSector == 1024 || bytesPerSector == 2048 || bytesPerSector == 4096)
+                && sectorsInCluster != 0 && (sectorsInCluster & (sectorsInCluster - 1)) == 0;
         }
 
         /// <summary>Every folder and file found, existing and deleted, keyed by FileReference.</summary>
@@ -130,22 +139,28 @@ namespace TestEDT
         /// <summary>Reads count bytes at position (from the volume start); fewer at the volume's or the file's end.</summary>
         public byte[] ReadBytes(long position, int count)
         {
-            if (position < 0 || count <= 0 || (Length > 0 && position >= Length))
+            if (position < 0 || position >= Length)
             {
                 return new byte[0];
             }
-            if (Length > 0 && count > Length - position)
-            {
-                count = (int)(Length - position);
-            }
+            return ReadAt(path, offset + position, (int)Math.Min(count, Length - position));
+        }
+
+        /// <summary>Reads count bytes at the file's byte position; fewer at its end. The file is opened
+        /// for each read: the scan's worker thread and the UI read at the same time, and nothing stays
+        /// open once the FileSystem is dropped.</summary>
+        private static byte[] ReadAt(string file, long position, int count)
+        {
             var buffer = new byte[count];
-            int got;
-            // Opened for each read: the scan's worker thread and the UI read at the same time, and
-            // nothing stays open once the FileSystem is dropped.
-            using (var stream = new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            int got = 0;
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                stream.Seek(Offset + position, SeekOrigin.Begin);
-                got = ReadFully(stream, buffer, 0, count);
+                stream.Seek(position, SeekOrigin.Begin);
+                int n;
+                while (got < count && (n = stream.Read(buffer, got, count - got)) > 0)
+                {
+                    got += n;
+                }
             }
             if (got < count)
             {
@@ -154,26 +169,57 @@ namespace TestEDT
             return buffer;
         }
 
-        private static int ReadFully(Stream s, byte[] buffer, int offset, int count)
-        {
-            int total = 0;
-            while (total < count)
-            {
-                int n = s.Read(buffer, offset + total, count - total);
-                if (n <= 0)
-                {
-                    break;
-                }
-                total += n;
-            }
-            return total;
-        }
-
-        /// <summary>"name.ext" -> ".ext"; "" when the name has no extension.</summary>
-        internal static string ExtensionOf(string name)
+        /// <summary>A scanned folder or file; a file's extension (with the dot) comes from its name.</summary>
+        protected static FileInformation NewElement(ulong id, ulong parentId, string name, bool isFolder, bool deleted, long size, ulong firstCluster)
         {
             int dot = name.LastIndexOf('.');
-            return dot >= 0 && dot < name.Length - 1 ? name.Substring(dot) : "";
+            return new FileInformation
+            {
+                FileReference = id,
+                ParentDirectoryID = parentId,
+                Name = name,
+                Extension = !isFolder && dot >= 0 && dot < name.Length - 1 ? name.Substring(dot) : "",
+                IsFile = !isFolder,
+                IsDeleted = deleted,
+                Size = isFolder ? 0 : size,
+                FirstCluster = firstCluster
+            };
+        }
+
+        /// <summary>Puts each element in its parent folder's ReservedFilesInFolder; an element whose
+        /// parent is missing, not a folder, or part of a loop gets root as its parent (the explorer
+        /// hangs those under the drive).</summary>
+        protected static void LinkTree(Dictionary<ulong, FileInformation> found, ulong root)
+        {
+            foreach (var info in found.Values)
+            {
+                FileInformation parent;
+                if (!found.TryGetValue(info.ParentDirectoryID, out parent) || parent.IsFile || parent == info)
+                {
+                    info.ParentDirectoryID = root;
+                }
+            }
+            foreach (var info in found.Values)
+            {
+                var seen = new HashSet<ulong> { info.FileReference };
+                ulong up = info.ParentDirectoryID;
+                while (up != root)
+                {
+                    if (!seen.Add(up))
+                    {
+                        info.ParentDirectoryID = root;
+                        break;
+                    }
+                    up = found[up].ParentDirectoryID;
+                }
+            }
+            foreach (var info in found.Values)
+            {
+                if (info.ParentDirectoryID != root)
+                {
+                    found[info.ParentDirectoryID].ReservedFilesInFolder.Add(info.FileReference);
+                }
+            }
         }
     }
 }

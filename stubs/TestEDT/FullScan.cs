@@ -123,13 +123,10 @@ namespace TestEDT
             blocksInfo = blocks;
 
             List<KeyValuePair<int, Signatures.FileSignatures>> signatures = new List<KeyValuePair<int, Signatures.FileSignatures>>();
-            if (Signatures.SignaturesList != null)
+            foreach (KeyValuePair<int, Signatures.FileSignatures> pair in Signatures.SignaturesList)
             {
-                foreach (KeyValuePair<int, Signatures.FileSignatures> pair in Signatures.SignaturesList)
-                {
-                    if (pair.Value != null && pair.Value.Enabled && pair.Value.header != null && pair.Value.header.Length > 0)
-                        signatures.Add(pair);
-                }
+                if (pair.Value.Enabled)
+                    signatures.Add(pair);
             }
 
             long volumeEnd = Math.Min(Length, (long)total * bps);
@@ -256,12 +253,7 @@ namespace TestEDT
             while (p + 12 <= limit)
             {
                 long length = r.UInt32BE(p);
-                if (length < 0 || length > 0x7FFFFFFF) return -1;
-                for (int i = 4; i < 8; i++)
-                {
-                    int c = r.Byte(p + i);
-                    if (!((c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z'))) return -1;
-                }
+                if (length < 0) return -1;
                 bool iend = r.Matches(p + 4, PngIend);
                 p += 12 + length;
                 if (iend) return p <= limit ? p : -1;
@@ -271,8 +263,6 @@ namespace TestEDT
 
         private static long GifEnd(ScanReader r, long start, long limit)
         {
-            if (r.Byte(start + 4) != '7' && r.Byte(start + 4) != '9') return -1;
-            if (r.Byte(start + 5) != 'a') return -1;
             long p = start + 13;
             int flags = r.Byte(start + 10);
             if ((flags & 0x80) != 0) p += 3 * (2 << (flags & 7));
@@ -342,17 +332,14 @@ namespace TestEDT
             return end <= limit ? end : -1;
         }
 
-        /// <summary>Reads the volume in 1 MiB pages for the scan, keeping the last few.</summary>
+        /// <summary>Reads the volume in 1 MiB pages for the scan, keeping the last one read.</summary>
         private class ScanReader
         {
             private const int PageBits = 20;
             private const int PageSize = 1 << PageBits;
-            private const int PagesKept = 4;
 
             private readonly FileSystem fs;
             private readonly long end;
-            private readonly Dictionary<long, byte[]> pages = new Dictionary<long, byte[]>();
-            private readonly Queue<long> order = new Queue<long>();
             private long lastIndex = -1;
             private byte[] lastPage;
 
@@ -364,19 +351,13 @@ namespace TestEDT
 
             private byte[] Page(long index)
             {
-                if (index == lastIndex) return lastPage;
-                byte[] page;
-                if (!pages.TryGetValue(index, out page))
+                if (index != lastIndex)
                 {
                     long position = index << PageBits;
-                    page = fs.ReadBytes(position, (int)Math.Min(PageSize, end - position)) ?? new byte[0];
-                    if (order.Count >= PagesKept) pages.Remove(order.Dequeue());
-                    pages.Add(index, page);
-                    order.Enqueue(index);
+                    lastPage = fs.ReadBytes(position, (int)Math.Min(PageSize, end - position));
+                    lastIndex = index;
                 }
-                lastIndex = index;
-                lastPage = page;
-                return page;
+                return lastPage;
             }
 
             /// <summary>The byte at position, or -1 outside the volume.</summary>

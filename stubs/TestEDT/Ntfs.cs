@@ -12,20 +12,18 @@ namespace TestEDT
         private const ulong RootRecord = 5;
         private const ulong FirstUserRecord = 16;
 
-        private long clusterBytes;
         private int recordSize;
-        private long mftLcn;
         /// <summary>The MFT's data runs: (first VCN, LCN, clusters).</summary>
         private List<long[]> mftRuns;
         private long mftSize;
 
-        private readonly object bitmapLock = new object();
-        private byte[] bitmap;
-        private string volumeLabel;
+        /// <summary>$Bitmap's data, read once: a bit for each cluster, set when it is in use.</summary>
+        private readonly Lazy<byte[]> bitmap;
 
         private NTFS(string path, long offset, long length)
             : base(path, offset, length)
         {
+            bitmap = new Lazy<byte[]>(() => AttributeValue(6, 0x80));
         }
 
         /// <summary>Reads the NTFS boot sector; null when its geometry makes no sense.</summary>
@@ -34,7 +32,7 @@ namespace TestEDT
             uint bps = BitConverter.ToUInt16(boot, 0x0B);
             byte spcRaw = boot[0x0D];
             uint spc = spcRaw > 0x80 ? 1u << (256 - spcRaw) : spcRaw;
-            if ((bps != 512 && bps != 1024 && bps != 2048 && bps != 4096) || spc == 0 || (spc & (spc - 1)) != 0)
+            if (!IsGeometry(bps, spc))
             {
                 return null;
             }
@@ -42,22 +40,20 @@ namespace TestEDT
             fs.BytesPerSector = bps;
             fs.SectorsInCluster = spc;
             fs.TotalSectors = BitConverter.ToUInt64(boot, 0x28);
-            fs.FirstDataSector = 0;
-            fs.clusterBytes = (long)bps * spc;
             sbyte perRecord = (sbyte)boot[0x40];
-            fs.recordSize = perRecord < 0 ? 1 << -perRecord : (int)(perRecord * fs.clusterBytes);
-            fs.mftLcn = BitConverter.ToInt64(boot, 0x30);
-            if (fs.recordSize < 256 || fs.recordSize > 65536 || fs.mftLcn <= 0)
+            fs.recordSize = perRecord < 0 ? 1 << -perRecord : (int)(perRecord * fs.ClusterBytes);
+            long mftLcn = BitConverter.ToInt64(boot, 0x30);
+            if (fs.recordSize < 256 || fs.recordSize > 65536 || mftLcn <= 0)
             {
                 return null;
             }
             // Record 0 ($MFT) gives the MFT's own runs.
-            var first = fs.ReadBytes(fs.mftLcn * fs.clusterBytes, fs.recordSize);
+            var first = fs.ReadBytes(mftLcn * fs.ClusterBytes, fs.recordSize);
             if (first.Length < fs.recordSize || !ApplyFixups(first))
             {
                 return null;
             }
-            var data = FindAttribute(first, 0x80, true);
+            var data = FindAttribute(first, 0x80);
             if (data < 0 || first[data + 8] == 0)
             {
                 return null;
@@ -72,28 +68,10 @@ namespace TestEDT
             get { return "NTFS"; }
         }
 
+        /// <summary>$Volume's $VOLUME_NAME.</summary>
         public override string VolumeLabel
         {
-            get
-            {
-                if (volumeLabel == null)
-                {
-                    string label = "";
-                    var record = ReadRecord(3);
-                    if (record != null)
-                    {
-                        int a = FindAttribute(record, 0x60, false);
-                        if (a >= 0 && record[a + 8] == 0)
-                        {
-                            int len = BitConverter.ToInt32(record, a + 0x10);
-                            int at = a + BitConverter.ToUInt16(record, a + 0x14);
-                            label = Encoding.Unicode.GetString(record, at, len);
-                        }
-                    }
-                    volumeLabel = label;
-                }
-                return volumeLabel;
-            }
+            get { return Encoding.Unicode.GetString(AttributeValue(3, 0x60)); }
         }
 
         /// <summary>Applies the update sequence array; false when the record is not an intact one.</summary>
@@ -123,23 +101,31 @@ namespace TestEDT
             return true;
         }
 
-        /// <summary>Offset of the first attribute of the type (unnamed only when asked); -1 when none.</summary>
-        private static int FindAttribute(byte[] record, uint type, bool unnamed)
+        /// <summary>Offsets of the record's attributes, up to the end marker or the first damaged one.</summary>
+        private static IEnumerable<int> Attributes(byte[] record)
         {
             int a = BitConverter.ToUInt16(record, 0x14);
             while (a + 16 <= record.Length)
             {
-                uint t = BitConverter.ToUInt32(record, a);
                 int len = BitConverter.ToInt32(record, a + 4);
-                if (t == 0xFFFFFFFF || len <= 0 || a + len > record.Length)
+                if (BitConverter.ToUInt32(record, a) == 0xFFFFFFFF || len <= 0 || a + len > record.Length)
                 {
-                    break;
+                    yield break;
                 }
-                if (t == type && (!unnamed || record[a + 9] == 0))
+                yield return a;
+                a += len;
+            }
+        }
+
+        /// <summary>Offset of the first unnamed attribute of the type; -1 when none.</summary>
+        private static int FindAttribute(byte[] record, uint type)
+        {
+            foreach (int a in Attributes(record))
+            {
+                if (BitConverter.ToUInt32(record, a) == type && record[a + 9] == 0)
                 {
                     return a;
                 }
-                a += len;
             }
             return -1;
         }
@@ -193,7 +179,7 @@ namespace TestEDT
             while (done < count)
             {
                 long pos = position + done;
-                long vcn = pos / clusterBytes;
+                long vcn = pos / ClusterBytes;
                 long[] run = null;
                 foreach (var r in runs)
                 {
@@ -207,11 +193,11 @@ namespace TestEDT
                 {
                     break;
                 }
-                long runEnd = (run[0] + run[2]) * clusterBytes;
+                long runEnd = (run[0] + run[2]) * ClusterBytes;
                 int n = (int)Math.Min(count - done, runEnd - pos);
                 if (run[1] >= 0)
                 {
-                    var bytes = ReadBytes(run[1] * clusterBytes + (pos - run[0] * clusterBytes), n);
+                    var bytes = ReadBytes(run[1] * ClusterBytes + (pos - run[0] * ClusterBytes), n);
                     Buffer.BlockCopy(bytes, 0, buffer, done, bytes.Length);
                     if (bytes.Length < n)
                     {
@@ -269,7 +255,7 @@ namespace TestEDT
                     }
                 }
             }
-            LinkParents(found);
+            LinkTree(found, IdBase + RootRecord);
             return found;
         }
 
@@ -284,17 +270,11 @@ namespace TestEDT
             ushort flags = BitConverter.ToUInt16(record, 0x16);
             string name = null;
             ulong parent = 0;
-            int a = BitConverter.ToUInt16(record, 0x14);
             long size = 0;
             bool longName = false;
-            while (a + 16 <= record.Length)
+            foreach (int a in Attributes(record))
             {
                 uint type = BitConverter.ToUInt32(record, a);
-                int len = BitConverter.ToInt32(record, a + 4);
-                if (type == 0xFFFFFFFF || len <= 0 || a + len > record.Length)
-                {
-                    break;
-                }
                 if (type == 0x30 && record[a + 8] == 0)
                 {
                     int v = a + BitConverter.ToUInt16(record, a + 0x14);
@@ -312,109 +292,51 @@ namespace TestEDT
                 {
                     size = record[a + 8] == 0 ? BitConverter.ToUInt32(record, a + 0x10) : BitConverter.ToInt64(record, a + 0x30);
                 }
-                a += len;
             }
             if (name == null || (parent < FirstUserRecord && parent != RootRecord) || (parent == RootRecord && name.StartsWith("$")))
             {
                 return null;
             }
-            bool isFolder = (flags & 0x02) != 0;
-            return new FileInformation
-            {
-                FileReference = IdBase + number,
-                ParentDirectoryID = IdBase + parent,
-                Name = name,
-                Extension = isFolder ? "" : ExtensionOf(name),
-                IsFile = !isFolder,
-                IsDeleted = (flags & 0x01) == 0,
-                Size = isFolder ? 0 : size,
-                FirstCluster = number
-            };
+            return NewElement(IdBase + number, IdBase + parent, name, (flags & 0x02) != 0, (flags & 0x01) == 0, size, number);
         }
 
-        /// <summary>Puts each element in its parent folder's list; a parent that is missing, not a
-        /// folder, or part of a loop becomes the root.</summary>
-        private static void LinkParents(Dictionary<ulong, FileInformation> found)
+        private bool IsClusterAllocated(ulong cluster)
         {
-            ulong root = IdBase + RootRecord;
-            foreach (var info in found.Values)
-            {
-                FileInformation parent;
-                if (!found.TryGetValue(info.ParentDirectoryID, out parent) || parent.IsFile || parent == info)
-                {
-                    info.ParentDirectoryID = root;
-                }
-            }
-            foreach (var info in found.Values)
-            {
-                var seen = new HashSet<ulong> { info.FileReference };
-                ulong up = info.ParentDirectoryID;
-                while (up != root)
-                {
-                    if (!seen.Add(up))
-                    {
-                        info.ParentDirectoryID = root;
-                        break;
-                    }
-                    up = found[up].ParentDirectoryID;
-                }
-            }
-            foreach (var info in found.Values)
-            {
-                if (info.ParentDirectoryID != root)
-                {
-                    found[info.ParentDirectoryID].ReservedFilesInFolder.Add(info.FileReference);
-                }
-            }
-        }
-
-        private byte[] Bitmap
-        {
-            get
-            {
-                lock (bitmapLock)
-                {
-                    if (bitmap == null)
-                    {
-                        bitmap = new byte[0];
-                        var record = ReadRecord(6);
-                        if (record != null)
-                        {
-                            int a = FindAttribute(record, 0x80, true);
-                            if (a >= 0)
-                            {
-                                var data = new MemoryStream();
-                                WriteData(record, a, data);
-                                bitmap = data.ToArray();
-                            }
-                        }
-                    }
-                    return bitmap;
-                }
-            }
+            var map = bitmap.Value;
+            return cluster / 8 < (ulong)map.Length && (map[cluster / 8] & (1 << (int)(cluster % 8))) != 0;
         }
 
         public override bool IsSectorAllocated(ulong sector)
         {
-            ulong cluster = sector / SectorsInCluster;
-            var map = Bitmap;
-            ulong index = cluster / 8;
-            return index < (ulong)map.Length && (map[index] & (1 << (int)(cluster % 8))) != 0;
+            return IsClusterAllocated(sector / SectorsInCluster);
         }
 
         public override ulong GetFreeSpace()
         {
-            var map = Bitmap;
             ulong clusters = TotalSectors / SectorsInCluster;
             ulong free = 0;
             for (ulong c = 0; c < clusters; c++)
             {
-                if (c / 8 >= (ulong)map.Length || (map[c / 8] & (1 << (int)(c % 8))) == 0)
+                if (!IsClusterAllocated(c))
                 {
                     free++;
                 }
             }
-            return free * (ulong)clusterBytes;
+            return free * (ulong)ClusterBytes;
+        }
+
+        /// <summary>The value of the record's first unnamed attribute of the type; empty when there is none.</summary>
+        private byte[] AttributeValue(ulong number, uint type)
+        {
+            var record = ReadRecord(number);
+            int a = record == null ? -1 : FindAttribute(record, type);
+            if (a < 0)
+            {
+                return new byte[0];
+            }
+            var data = new MemoryStream();
+            WriteData(record, a, data);
+            return data.ToArray();
         }
 
         /// <summary>Writes the attribute's value: resident bytes, or its runs up to its real size.</summary>
@@ -449,7 +371,7 @@ namespace TestEDT
             {
                 return;
             }
-            int a = FindAttribute(record, 0x80, true);
+            int a = FindAttribute(record, 0x80);
             if (a >= 0)
             {
                 WriteData(record, a, output);

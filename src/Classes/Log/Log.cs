@@ -5,6 +5,9 @@ namespace FileRecoveryWizard.Classes.Log
 {
     public enum LogType { system, warning, error }
 
+    /// <summary>
+    /// One line of the log.
+    /// </summary>
     public class LogMessage
     {
         public DateTime Time;
@@ -25,7 +28,7 @@ namespace FileRecoveryWizard.Classes.Log
         private readonly object sync = new object();
         private readonly List<LogMessage> messages = new List<LogMessage>();
 
-        public event EventHandler<LogMessageEventArgs> MessageAdded;
+        public event EventHandler MessageAdded;
 
         public void CreateMessage(string text, LogType type)
         {
@@ -34,9 +37,9 @@ namespace FileRecoveryWizard.Classes.Log
             {
                 messages.Add(m);
             }
-            EventHandler<LogMessageEventArgs> h = MessageAdded;
+            EventHandler h = MessageAdded;
             if (h != null)
-                h(this, new LogMessageEventArgs(m));
+                h(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -52,15 +55,5 @@ namespace FileRecoveryWizard.Classes.Log
                 }
             }
         }
-    }
-
-    public class LogMessageEventArgs : EventArgs
-    {
-        public LogMessageEventArgs(LogMessage message)
-        {
-            Message = message;
-        }
-
-        public LogMessage Message { get; private set; }
     }
 }

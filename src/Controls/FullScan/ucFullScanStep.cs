@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using FileRecoveryWizard.Classes;
 using FileRecoveryWizard.myForms;
 
 namespace FileRecoveryWizard.Controls.FullScan
@@ -18,7 +19,6 @@ namespace FileRecoveryWizard.Controls.FullScan
         private Panel panelHost;
         private Timer timerState;
         private ucFullScan scan = null;
-        private bool closeHooked = false;
 
         public ucFullScanStep()
         {
@@ -30,13 +30,13 @@ namespace FileRecoveryWizard.Controls.FullScan
             panelTop.SuspendLayout();
             this.SuspendLayout();
 
-            btnStart.Text = "Start";
+            btnStart.Text = Constants.FullScan_btnStart;
             btnStart.Name = "btnStart";
             btnStart.Size = new Size(90, 26);
             btnStart.Location = new Point(0, 5);
             btnStart.Click += new EventHandler(btnStart_Click);
 
-            btnStop.Text = "Stop";
+            btnStop.Text = Constants.FullScan_btnStop;
             btnStop.Name = "btnStop";
             btnStop.Size = new Size(90, 26);
             btnStop.Location = new Point(96, 5);
@@ -62,6 +62,8 @@ namespace FileRecoveryWizard.Controls.FullScan
             this.Size = new Size(839, 504);
             this.Dock = DockStyle.Fill;
             this.VisibleChanged += new EventHandler(ucFullScanStep_VisibleChanged);
+            // The page is built inside frmMain's constructor, after frmMain.myForm is set.
+            frmMain.myForm.FormClosed += new FormClosedEventHandler(myForm_FormClosed);
 
             panelTop.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -72,38 +74,24 @@ namespace FileRecoveryWizard.Controls.FullScan
             get { return scan != null && scan.IsProgress; }
         }
 
-        /// <summary>Called by the wizard each time the step is shown.</summary>
+        /// <summary>
+        /// Called by the wizard each time the step is shown, and after Start: sets the buttons
+        /// for a running scan, or for none.
+        /// </summary>
         public void Init()
         {
-            HookClose();
-            if (Running)
-            {
-                btnStart.Enabled = false;
-                btnStop.Enabled = true;
-                frmMain.myForm.btnBack.Enabled = false;
-                frmMain.myForm.btnNext.Enabled = false;
-                return;
-            }
             ucDriveExplorer explorer = frmMain.wizard.scanresultStep.ucDriveExplorer1;
             // A finished full scan has added its folders; a new one needs a new lite scan first.
-            btnStart.Enabled = explorer.FS_total != null && !explorer.FullElements.ContainsKey(888);
-            btnStop.Enabled = false;
-            frmMain.myForm.btnBack.Enabled = true;
-            frmMain.myForm.btnNext.Enabled = explorer.FullElements.ContainsKey(888);
-        }
-
-        void HookClose()
-        {
-            if (closeHooked || frmMain.myForm == null) return;
-            closeHooked = true;
-            frmMain.myForm.dispose += new EventHandler(myForm_dispose);
-            frmMain.myForm.FormClosed += new FormClosedEventHandler(myForm_FormClosed);
+            bool done = explorer.FullElements.ContainsKey(888);
+            btnStart.Enabled = !Running && explorer.FS_total != null && !done;
+            btnStop.Enabled = Running;
+            frmMain.myForm.btnBack.Enabled = !Running;
+            frmMain.myForm.btnNext.Enabled = !Running && done;
         }
 
         void btnStart_Click(object sender, EventArgs e)
         {
             if (Running) return;
-            HookClose();
             ucDriveExplorer explorer = frmMain.wizard.scanresultStep.ucDriveExplorer1;
             if (explorer.FS_total == null) return;
             if (scan != null)
@@ -116,10 +104,7 @@ namespace FileRecoveryWizard.Controls.FullScan
             scan = new ucFullScan(size, explorer.FS_total, explorer);
             scan.Dock = DockStyle.Fill;
             panelHost.Controls.Add(scan);
-            btnStart.Enabled = false;
-            btnStop.Enabled = true;
-            frmMain.myForm.btnBack.Enabled = false;
-            frmMain.myForm.btnNext.Enabled = false;
+            Init();
             scan.Init();
             timerState.Start();
         }
@@ -157,11 +142,6 @@ namespace FileRecoveryWizard.Controls.FullScan
         void ucFullScanStep_VisibleChanged(object sender, EventArgs e)
         {
             if (!this.Visible) EndRunningScan();
-        }
-
-        void myForm_dispose(object sender, EventArgs e)
-        {
-            EndRunningScan();
         }
 
         void myForm_FormClosed(object sender, FormClosedEventArgs e)

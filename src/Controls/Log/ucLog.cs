@@ -53,7 +53,7 @@ namespace FileRecoveryWizard.Controls.Log
             get { return lbLog.Items; }
         }
 
-        private void log_MessageAdded(object sender, LogMessageEventArgs e)
+        private void log_MessageAdded(object sender, EventArgs e)
         {
             // Without a window handle there is no UI thread to post to; the lines are picked up
             // when the handle is created.
