@@ -73,13 +73,16 @@ namespace FileRecoveryWizard.Tests
             Assert.Equal(3, Directory.GetFiles(Path.Combine(dir, "flat")).Length);
         }
 
-        /// <summary>ShowExists and ShowEmpty hide existing files and folders with nothing shown
-        /// below them; CheckDeleted ticks the deleted files; an image previews from TempFolder.</summary>
+        /// <summary>CheckDeleted ticks every deleted file, so Recover writes one whose folder was
+        /// never opened; ShowExists and ShowEmpty hide existing files and folders with nothing shown
+        /// below them; an image previews from TempFolder.</summary>
         [Fact]
         public void Filters_CheckDeleted_AndPreview()
         {
             Volume v;
             string dir = ScanFat16(out v);
+            Explorer.btn.PerformClick();
+            Assert.Equal(v.Deleted, File.ReadAllBytes(Path.Combine(dir, "out", "docs", v.DeletedName)));
             Assert.NotNull(Node(Id("empty")));
             Assert.NotNull(Item(Id("photo.png")));
 

@@ -93,8 +93,8 @@ namespace FileRecoveryWizard.Controls
 
         /// <summary>Ids of the ticked elements (files and folders); kept over list refills.</summary>
         private HashSet<ulong> checkedIds = new HashSet<ulong>();
-        /// <summary>Ids already shown in a list, so CheckDeleted ticks a file only the first time.</summary>
-        private HashSet<ulong> shownIds = new HashSet<ulong>();
+        /// <summary>Deleted files already listed by a scan, so CheckDeleted ticks a file only the first time.</summary>
+        private HashSet<ulong> listedIds = new HashSet<ulong>();
         private Dictionary<ulong, TreeNode> nodesById = new Dictionary<ulong, TreeNode>();
         private Dictionary<ulong, bool> hasFilesMemo = new Dictionary<ulong, bool>();
         private bool treeBuilt = false;
@@ -203,7 +203,7 @@ namespace FileRecoveryWizard.Controls
             try
             {
                 checkedIds.Clear();
-                shownIds.Clear();
+                listedIds.Clear();
                 FullElements = list;
 
                 FileInformation root;
@@ -270,12 +270,18 @@ namespace FileRecoveryWizard.Controls
             FillTrees();
         }
 
-        /// <summary>Builds the type view and the folder links from FullElements, then fills the trees.</summary>
+        /// <summary>Builds the type view and the folder links from FullElements, ticks the deleted files new
+        /// to it when CheckDeleted is set, then fills the trees.</summary>
         void BuildTrees()
         {
             BuildTypeView();
             LinkElements();
             MarkDeletedFolders();
+            bool check = Settings.settings != null && Settings.settings.CheckDeleted;
+            foreach (KeyValuePair<ulong, FileInformation> kv in FullElements)
+            {
+                if (kv.Value.IsFile && kv.Value.IsDeleted && listedIds.Add(kv.Key) && check) checkedIds.Add(kv.Key);
+            }
             FillTrees();
         }
 
@@ -498,9 +504,6 @@ namespace FileRecoveryWizard.Controls
                         if (!IsShownFile(ce)) continue;
                     }
                     else if (!IsShownFolder(c)) continue;
-
-                    if (ce.IsFile && shownIds.Add(c) && ce.IsDeleted && Settings.settings != null && Settings.settings.CheckDeleted)
-                        checkedIds.Add(c);
 
                     ListViewItem item = new ListViewItem(DisplayName(ce), ImageIndexOf(ce));
                     item.Tag = c;

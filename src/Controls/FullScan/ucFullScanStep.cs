@@ -83,6 +83,8 @@ namespace FileRecoveryWizard.Controls.FullScan
             ucDriveExplorer explorer = frmMain.wizard.scanresultStep.ucDriveExplorer1;
             // A finished full scan has added its folders; a new one needs a new lite scan first.
             bool done = explorer.FullElements.ContainsKey(888);
+            // The map of an earlier drive's scan does not belong to these results.
+            if (!Running && !done) RemoveScan();
             btnStart.Enabled = !Running && explorer.FS_total != null && !done;
             btnStop.Enabled = Running;
             frmMain.myForm.btnBack.Enabled = !Running;
@@ -94,12 +96,7 @@ namespace FileRecoveryWizard.Controls.FullScan
             if (Running) return;
             ucDriveExplorer explorer = frmMain.wizard.scanresultStep.ucDriveExplorer1;
             if (explorer.FS_total == null) return;
-            if (scan != null)
-            {
-                panelHost.Controls.Remove(scan);
-                scan.Dispose();
-                scan = null;
-            }
+            RemoveScan();
             long size = (long)Settings.SelectedDrive.Size;
             scan = new ucFullScan(size, explorer.FS_total, explorer);
             scan.Dock = DockStyle.Fill;
@@ -107,6 +104,14 @@ namespace FileRecoveryWizard.Controls.FullScan
             Init();
             scan.Init();
             timerState.Start();
+        }
+
+        void RemoveScan()
+        {
+            if (scan == null) return;
+            panelHost.Controls.Remove(scan);
+            scan.Dispose();
+            scan = null;
         }
 
         void btnStop_Click(object sender, EventArgs e)
