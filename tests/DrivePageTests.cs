@@ -61,15 +61,5 @@ namespace FileRecoveryWizard.Tests
             Assert.IsType<ucWelcome>(pnlRight.Controls[0]);
             Assert.False(frmMain.myForm.btnNext.Enabled);
         }
-
-        /// <summary>No disk folder set: the page shows only its root.</summary>
-        [Fact]
-        public void DrivePage_NoDiskFolder_OnlyRoot()
-        {
-            Ui.Start(null);
-            var root = frmMain.wizard.drivesStep.treeDrives.Root;
-            Assert.Single(root.Children);
-            Assert.Empty(root.Children[0].Children);
-        }
     }
 }

@@ -75,8 +75,8 @@ namespace FileRecoveryWizard.Tests
             RecoverAndCompare(dir, jpg, png);
         }
 
-        /// <summary>A raw image with no file system is searched everywhere: a PDF and a JPEG at
-        /// known sectors (2048 bytes each) are found there.</summary>
+        /// <summary>A raw image with no file system scans as unknown, with no elements, and is
+        /// searched everywhere: a PDF and a JPEG at known sectors (2048 bytes each) are found there.</summary>
         [Fact]
         public void FullScan_RawImage_FindsPdfAndJpegAtTheirSectors()
         {
@@ -90,6 +90,8 @@ namespace FileRecoveryWizard.Tests
             Ui.Start(disks);
 
             FullScan(Path.Combine(disks, "raw.img"), dir);
+            Assert.IsType<FileRescueLib.UnknownFS>(Explorer.FS_total);
+            Assert.Equal(0, Explorer.FS_total.TotalElements);
             var found = Found();
             Assert.Equal(new ulong[] { 104, 2000 }, found.Select(f => f.FirstFileSector));
             Assert.Equal(new[] { ".pdf", ".jpg" }, found.Select(f => f.Extension));

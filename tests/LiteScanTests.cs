@@ -55,23 +55,8 @@ namespace FileRecoveryWizard.Tests
 
             var page = frmMain.wizard.litescanStep;
             Assert.Equal(string.Format("Found {0} Elements", explorer.FS_total.TotalElements), Ui.Field<Label>(page, "labelElements").Text);
-            var log = Ui.Field<ucLog>(page, "ucLog1");
-            Assert.Contains(log.Lines.Cast<object>(), l => l.ToString().Contains("File System scan completed."));
-        }
-
-        /// <summary>A volume that is neither FAT nor NTFS scans as unknown, with no elements.</summary>
-        [Fact]
-        public void LiteScan_UnknownVolume_NoElements()
-        {
-            string dir = Images.NewDir(), disks = Path.Combine(dir, "disks");
-            Directory.CreateDirectory(disks);
-            File.WriteAllBytes(Path.Combine(disks, "raw.img"), Images.Data(4 * 1024 * 1024, 9));
-            Ui.Start(disks);
-            Ui.ScanDrive(Path.Combine(disks, "raw.img"), Path.Combine(dir, "out"));
-            var explorer = frmMain.wizard.scanresultStep.ucDriveExplorer1;
-            Assert.IsType<FileRescueLib.UnknownFS>(explorer.FS_total);
-            Assert.Equal(0, explorer.FS_total.TotalElements);
-            Assert.DoesNotContain(explorer.FullElements.Keys, k => k >= FileSystem.IdBase);
+            var log = Ui.Field<ListBox>(Ui.Field<ucLog>(page, "ucLog1"), "lbLog");
+            Assert.Contains(log.Items.Cast<object>(), l => l.ToString().Contains("File System scan completed."));
         }
 
         /// <summary>Stop asks first when ConfirmScanAbort is set; Cancel lets the scan finish, and

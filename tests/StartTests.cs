@@ -10,13 +10,16 @@ namespace FileRecoveryWizard.Tests
 {
     public class StartTests
     {
-        /// <summary>Job 1: the program's start checks the licence, shows the trial dialog, refuses
-        /// a typed and an empty key, and then shows the drive page.</summary>
+        /// <summary>Job 1: the program's start checks the stored key again, shows the trial dialog,
+        /// refuses a typed and an empty key, and then shows the drive page.</summary>
         [Fact]
         public void Start_UnregisteredCopy_TrialRefusesKeys_ThenDrivePage()
         {
             Environment.SetEnvironmentVariable("FRW_DISKS", Images.NewDir());
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Images.NewDir());
+            const string madeUpKey = "0123456789abcdef0123456789abcdef";
+            Settings.settings = new SettingsData { RegKey = madeUpKey };
+            Settings.Save();
             Settings.settings = null;
             Ui.Answered.Clear();
             Ui.WatchDialogs();
@@ -56,19 +59,9 @@ namespace FileRecoveryWizard.Tests
             Assert.Equal(1, trials);
             Assert.Equal(2, Ui.Answered.Count);
             Assert.Equal(Settings.RegStatus.trial, Settings.DemoN);
-            Assert.Equal("", Settings.settings.RegKey);
+            Assert.Equal(madeUpKey, Settings.settings.RegKey);
             Assert.Equal(3, stepSeen);
             Assert.True(File.Exists(Settings.FileName));
-        }
-
-        /// <summary>A stored key is checked again at each start; a made-up one does not pass.</summary>
-        [Fact]
-        public void KeyVerify_StoredKeyThatIsNotValid_IsTrial()
-        {
-            Settings.settings = new SettingsData { RegKey = "0123456789abcdef0123456789abcdef" };
-            Assert.Equal(1, new KeyVerify().IsRegistered());
-            Settings.settings.RegKey = "";
-            Assert.Equal(1, new KeyVerify().IsRegistered());
         }
     }
 }

@@ -21,7 +21,7 @@ namespace _explorer.Tree
         public Node(string text)
         {
             this.text = text;
-            nodes = new OwnedCollection<Node>(Adopt, n => n.Parent = null, NotifyModel);
+            nodes = new OwnedCollection<Node>(n => n.Parent = this, n => n.Parent = null, NotifyModel);
         }
 
         public string Text
@@ -66,16 +66,6 @@ namespace _explorer.Tree
             if (n.Owner != null)
                 n.Owner.OnChanged();
         }
-
-        /// <summary>
-        /// Makes this node the parent of a node added to Nodes, taking it out of its old parent.
-        /// </summary>
-        private void Adopt(Node child)
-        {
-            if (child.Parent != null && child.Parent != this)
-                child.Parent.Nodes.Remove(child);
-            child.Parent = this;
-        }
     }
 
     /// <summary>
@@ -103,26 +93,10 @@ namespace _explorer.Tree
             changed();
         }
 
-        protected override void SetItem(int index, T item)
-        {
-            detach(this[index]);
-            attach(item);
-            base.SetItem(index, item);
-            changed();
-        }
-
         protected override void RemoveItem(int index)
         {
             detach(this[index]);
             base.RemoveItem(index);
-            changed();
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (T item in this)
-                detach(item);
-            base.ClearItems();
             changed();
         }
     }

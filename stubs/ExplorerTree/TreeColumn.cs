@@ -50,7 +50,6 @@ namespace _explorer.Tree
     [Flags]
     public enum GridLineStyle
     {
-        None = 0,
         Horizontal = 1,
         Vertical = 2,
         HorizontalAndVertical = 3

@@ -14,7 +14,6 @@ namespace BlackFox.Win32
     {
         public enum SystemIconSize
         {
-            Large = 0,
             Small = 1
         }
 
@@ -22,8 +21,7 @@ namespace BlackFox.Win32
         public static Icon IconFromExtension(string extension, SystemIconSize size)
         {
             Windows32.SHFILEINFO info = new Windows32.SHFILEINFO();
-            uint flags = ShellIconFlags.SHGFI_ICON | ShellIconFlags.SHGFI_USEFILEATTRIBUTES
-                | (size == SystemIconSize.Small ? ShellIconFlags.SHGFI_SMALLICON : ShellIconFlags.SHGFI_LARGEICON);
+            uint flags = ShellIconFlags.SHGFI_ICON | ShellIconFlags.SHGFI_USEFILEATTRIBUTES | ShellIconFlags.SHGFI_SMALLICON;
             Windows32.SHGetFileInfo(extension, ShellIconFlags.FILE_ATTRIBUTE_NORMAL, ref info,
                 (uint)Marshal.SizeOf(info), flags);
             if (info.hIcon == IntPtr.Zero)

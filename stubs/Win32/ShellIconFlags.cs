@@ -5,7 +5,6 @@ namespace BraviRex.Extentions
     public static class ShellIconFlags
     {
         public const uint SHGFI_ICON = 0x000000100;
-        public const uint SHGFI_LARGEICON = 0x000000000;
         public const uint SHGFI_SMALLICON = 0x000000001;
         public const uint SHGFI_USEFILEATTRIBUTES = 0x000000010;
         public const uint FILE_ATTRIBUTE_NORMAL = 0x00000080;

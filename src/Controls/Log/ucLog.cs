@@ -45,14 +45,6 @@ namespace FileRecoveryWizard.Controls.Log
             set { base.AutoSize = false; }
         }
 
-        /// <summary>
-        /// The lines shown so far.
-        /// </summary>
-        public ListBox.ObjectCollection Lines
-        {
-            get { return lbLog.Items; }
-        }
-
         private void log_MessageAdded(object sender, EventArgs e)
         {
             // Without a window handle there is no UI thread to post to; the lines are picked up
