@@ -70,7 +70,7 @@ namespace FileRecoveryWizard.myForms
             this.Name = "frmBlockInformation";
             this.Text = "Block information";
 
-            ulong perBlock = fs.SectorsInBlock > 0 ? fs.SectorsInBlock : 1;
+            ulong perBlock = fs.SectorsInBlock;
             ulong first = block * perBlock;
             ulong last = first + perBlock - 1;
             if (fs.TotalSectors > 0 && last > fs.TotalSectors - 1) last = fs.TotalSectors - 1;

@@ -75,10 +75,6 @@ namespace FileRescueLib
                 case 0x05:
                 case 0x0F:
                 case 0x85: return "Extended";
-                case 0x82: return "Linux swap";
-                case 0x83: return "Linux";
-                case 0xEE: return "GPT";
-                case 0xEF: return "EFI";
                 default: return string.Format("Type 0x{0:X2}", type);
             }
         }
@@ -113,13 +109,13 @@ namespace FileRescueLib
             return entries;
         }
 
-        /// <summary>True for a bare volume's boot sector (NTFS, exFAT, FAT12/16, FAT32).</summary>
+        /// <summary>True for a bare volume's boot sector (NTFS, FAT12/16, FAT32).</summary>
         private static bool IsBootSector(byte[] sector)
         {
             string oem = System.Text.Encoding.ASCII.GetString(sector, 3, 8);
             string fat16 = System.Text.Encoding.ASCII.GetString(sector, 54, 3);
             string fat32 = System.Text.Encoding.ASCII.GetString(sector, 82, 5);
-            return oem == "NTFS    " || oem == "EXFAT   " || fat16 == "FAT" || fat32 == "FAT32";
+            return oem == "NTFS    " || fat16 == "FAT" || fat32 == "FAT32";
         }
 
         private void ReadPartitions(PhysicalDrive disk)
