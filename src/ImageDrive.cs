@@ -78,6 +78,7 @@ namespace FileRecoveryWizard
                    // The cast comes before the multiply, so the product is computed in long. For
                    // example, 204,800 sectors × 512 = 104,857,600 bytes.
                    TotalSpace = (long)fsp.TotalSectors * fsp.BytesPerSector;
+                   BytesPerSector = fsp.BytesPerSector;
                    FileSystem = "NTFS";
                    // ClusterSize holds sectors per cluster here, not bytes.
                    ClusterSize = fsp.SectorsInCluster;
@@ -87,6 +88,7 @@ namespace FileRecoveryWizard
                    TestEDT.FAT32 fsp = fs as TestEDT.FAT32;
                    TotalSectors = (long)fsp.TotalSects;
                    TotalSpace = (long)fsp.TotalSects * fsp.BytesPerSector;
+                   BytesPerSector = fsp.BytesPerSector;
                   
                    FileSystem = "FAT32";
                    ClusterSize = fsp.SectorsInCluster;
@@ -96,6 +98,7 @@ namespace FileRecoveryWizard
                    TestEDT.FAT16 fsp = fs as TestEDT.FAT16;
                    TotalSectors = (long)fsp.TotalSectors;
                    TotalSpace = (long)fsp.TotalSectors * fsp.BytesPerSector;
+                   BytesPerSector = fsp.BytesPerSector;
                   
                    FileSystem = "FAT16";
                    ClusterSize = fsp.SectorsInCluster;

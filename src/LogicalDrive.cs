@@ -173,8 +173,8 @@ namespace FileRecoveryWizard
                         System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(System.Runtime.InteropServices.Marshal.GetHRForLastWin32Error());
 
                     VolumeGUID = sb.ToString();
-                    if (VolumeGUID[VolumeGUID.Length - 2] == '\\')
-                    VolumeGUID = VolumeGUID.Remove(VolumeGUID.Length - 2);
+                    if (VolumeGUID[VolumeGUID.Length - 1] == '\\')
+                    VolumeGUID = VolumeGUID.Remove(VolumeGUID.Length - 1);
                 }
                 catch
                 {

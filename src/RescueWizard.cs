@@ -56,10 +56,9 @@ namespace FileRecoveryWizard
 			List<myrec> x=new List<myrec>();
 			try
 			{
-				RegistryKey h;
 				string[] s;
-				h=Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\MountPoints2\CPC\Volume\");
-				s = h.GetSubKeyNames();
+				using (RegistryKey h = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\MountPoints2\CPC\Volume\"))
+					s = h.GetSubKeyNames();
 				// A volume that fails detection is logged and skipped, so one bad entry does not
 				// stop the rest from being listed.
 				foreach (string d in s)

@@ -3,7 +3,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using FileRecoveryWizard.Controls;
+using FileRecoveryWizard.Controls.FullScan;
 using FileRecoveryWizard.myForms;
 using TestEDT;
 using Xunit;
@@ -73,6 +75,22 @@ namespace FileRecoveryWizard.Tests
             Assert.All(found, f => Assert.Contains(f.FileReference, Explorer.FullElements[f.ParentType___ID].ReservedFilesInFolder));
             Assert.Equal(1UL, Explorer.FullElements[333].ParentDirectoryID);
             RecoverAndCompare(dir, jpg, png);
+
+            // Back on the map, scrolled to its end: a taller map still ends with the last line.
+            frmMain.myForm.btnBack.PerformClick();
+            var scan = Ui.Field<ucFullScan>(frmMain.wizard.fullscanStep, "scan");
+            var map = Ui.Field<Panel>(scan, "panelMap");
+            var bar = Ui.Field<VScrollBar>(scan, "scrollBar");
+            frmMain.myForm.Size = frmMain.myForm.MinimumSize;
+            Ui.Pump(100);
+            bar.Value = bar.Maximum;
+            Ui.Pump(100);
+            frmMain.myForm.Height += 330;
+            Ui.Pump(100);
+            long perLine = (map.Width - 1) / 11, rows = (map.Height - 1) / 11;
+            long lines = (Ui.Field<long>(scan, "TotalBlock") + perLine - 1) / perLine;
+            Assert.True(lines > rows);
+            Assert.Equal(lines - rows, bar.Value);
         }
 
         /// <summary>A raw image with no file system scans as unknown, with no elements, and is

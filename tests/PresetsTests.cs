@@ -39,7 +39,15 @@ namespace FileRecoveryWizard.Tests
             Ui.Answer = DialogResult.Cancel;
             Assert.False(page.DetectFolder());
             Ui.Answer = DialogResult.OK;
-            Assert.True(page.DetectFolder());
+            // Here "C:\Recovered" is a name relative to the working folder; once confirmed it is created.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                Assert.True(page.DetectFolder());
+                Assert.True(Directory.Exists(Settings.settings.RecoveryPath));
+            }
+            finally { Environment.CurrentDirectory = cwd; }
             Assert.Equal(2, Ui.Answered.Count(a => a.StartsWith(Classes.Constants.TARGET_FOLDER_SAMEDISK2)));
             Assert.Equal(@"C:\Recovered" + Path.DirectorySeparatorChar, Settings.settings.RecoveryPath);
 

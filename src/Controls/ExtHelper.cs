@@ -59,6 +59,9 @@ namespace FileRecoveryWizard.Controls
             if (h == IntPtr.Zero) return null;
             Icon xxx = Icon.FromHandle(fileInfo.hIcon);
             Bitmap yyy = xxx.ToBitmap();
+            // The bitmap is a copy; the icon and the shell's handle are freed.
+            xxx.Dispose();
+            Windows32.DestroyIcon(fileInfo.hIcon);
             return yyy;
         }
 
@@ -102,9 +105,12 @@ namespace FileRecoveryWizard.Controls
                                     // The default value names another key whose default value is
                                     // the readable name; if either is missing, the exception is
                                     // swallowed.
-                                    var realname = newFd.Description = Registry.ClassesRoot.OpenSubKey(newFd.Description, false).GetValue("").ToString();
-                                    if (realname.Length > 0)
-                                        newFd.Description = realname;
+                                    using (RegistryKey type = Registry.ClassesRoot.OpenSubKey(newFd.Description, false))
+                                    {
+                                        var realname = newFd.Description = type.GetValue("").ToString();
+                                        if (realname.Length > 0)
+                                            newFd.Description = realname;
+                                    }
                                 }
                                 catch { }
                                 break;
@@ -115,9 +121,11 @@ namespace FileRecoveryWizard.Controls
                                 break;
                         }
                     }
+                    ext.Close();
                     try
                     {
-                        newFd.ico = Icons.IconFromExtension(item, Icons.SystemIconSize.Small).ToBitmap();
+                        using (Icon icon = Icons.IconFromExtension(item, Icons.SystemIconSize.Small))
+                            newFd.ico = icon.ToBitmap();
                     }
                     catch
                     {

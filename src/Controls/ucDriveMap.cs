@@ -178,7 +178,7 @@ namespace FileRecoveryWizard.Controls
             foreach (PartitionDrive item in root.GetPartitionDrives())
             {
                 pdisk = item;
-                size = Math.Max(pad_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) + part_padding);
+                size = Math.Max(pad_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) - part_padding);
                 if (size <= pad_size)
                     parts_size += size;
             }
@@ -249,7 +249,7 @@ namespace FileRecoveryWizard.Controls
             foreach (LogicalDrive item in part.GetLogicalDrives())
             {
                 ldisk = item;
-                size = Math.Max(pad_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) + disk_padding);
+                size = Math.Max(pad_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) - disk_padding);
                 if (size <= pad_size)
                     parts_size += size;
             }
@@ -295,7 +295,7 @@ namespace FileRecoveryWizard.Controls
                 int chunk_size = Math.Max(1, (int)((double)ldisk.Rectangle.Width / (double)ldisk.Size * brush_size) - 2);
                 Rectangle r = new Rectangle(ldisk.Rectangle.X, ldisk.Rectangle.Y, Math.Max(1, chunk_size - 1), Math.Max(1, ldisk.Rectangle.Height));
 
-                g.FillRectangle(new TextureBrush(Resources.data_bg, System.Drawing.Drawing2D.WrapMode.Tile), r);
+                g.FillRectangle(backgroundDataBrush, r);
                 g.DrawRectangle(p, ldisk.Rectangle);
 
                 g.DrawString(String.Format("{0} ({1})", ldisk.Caption, Utils.BytesToStr((long)ldisk.Size)), textFont, textFontBrush, ldisk.Rectangle, textFontFormat);
@@ -313,6 +313,11 @@ namespace FileRecoveryWizard.Controls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                foreach (IDisposable d in new IDisposable[] { borderPen, backgroundBrush, backgroundDataBrush, borderActivePen, backgroundActiveBrush, backgroundActiveDataBrush, textFont, textFontFormat })
+                    d.Dispose();
             }
             base.Dispose(disposing);
         }

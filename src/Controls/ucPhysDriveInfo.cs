@@ -120,6 +120,8 @@ namespace FileRecoveryWizard.Controls
 			// The rows are built first and then swapped in at once. The old drive's rows are
 			// always cleared, so nothing from a previous selection remains.
 			listView1.SuspendLayout();
+			// The bold heading fonts of the old rows are freed with them.
+			foreach (ListViewItem item in listView1.Items) if (item.Font != listView1.Font) item.Font.Dispose();
 			listView1.Items.Clear();
 			listView1.Items.AddRange(list.ToArray());
 			listView1.ResumeLayout();
@@ -196,6 +198,8 @@ namespace FileRecoveryWizard.Controls
 			list.Add(listviewItem1);
 			list.Add(new ListViewItem(new[] { "    " + Constants.DriveInfo_State, logic.IsReady ? Constants.DriveInfo_Ready : Constants.DriveInfo_NotReady }));
 			listView1.SuspendLayout();
+			// The bold heading fonts of the old rows are freed with them.
+			foreach (ListViewItem item in listView1.Items) if (item.Font != listView1.Font) item.Font.Dispose();
 			listView1.Items.Clear();
 			listView1.Items.AddRange(list.ToArray());
 			listView1.ResumeLayout();
@@ -235,6 +239,8 @@ namespace FileRecoveryWizard.Controls
 			list.Add(listviewItem1);
 			list.Add(new ListViewItem(new[] { "    " + Constants.DriveInfo_State, drive.State }));
 			listView1.SuspendLayout();
+			// The bold heading fonts of the old rows are freed with them.
+			foreach (ListViewItem item in listView1.Items) if (item.Font != listView1.Font) item.Font.Dispose();
 			listView1.Items.Clear();
 			listView1.Items.AddRange(list.ToArray());
 			listView1.ResumeLayout();

@@ -63,6 +63,9 @@ namespace FileRecoveryWizard.Controls.FullScan
         void mapPainter_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             panelMap.Refresh();
+            // The bitmap that DoWork replaced is freed here, on the UI thread, where no paint can
+            // be drawing it.
+            if (e.Error == null && e.Result != null) ((Bitmap)e.Result).Dispose();
             // mapInit must be cleared before UpdateWaitDraw, or the replayed CreateMap would just
             // set waitdraw again and be lost.
             mapInit = false;
@@ -156,8 +159,10 @@ namespace FileRecoveryWizard.Controls.FullScan
                 }
                 j++;
             }
+            mapCreator.Dispose();
             // The finished bitmap replaces tmap as a whole, and Paint draws whichever bitmap was
-            // completed last.
+            // completed last. The old one is handed to the completion handler to be freed.
+            e.Result = tmap;
             tmap = mapBitmap;
         }
         #endregion
@@ -312,7 +317,9 @@ namespace FileRecoveryWizard.Controls.FullScan
             {
                 scrollBar.Maximum = lns - (int)GetVisibleLines;
                 scrollBar.Enabled = true;
-                int vl = scrollBar.Value - (int)(GetThumbInColumn - GetVisibleLines > 0 ? scrollBar.Value - (GetThumbInColumn - GetVisibleLines) : 0);
+                // A partial last page scrolls up by its empty rows, so the last line stays at the
+                // bottom.
+                int vl = Math.Max(0, scrollBar.Value - (int)(GetThumbInColumn - GetVisibleLines > 0 ? GetThumbInColumn - GetVisibleLines : 0));
                 // Setting Value above Maximum throws in Windows Forms, so the value is clamped
                 // first.
                 if (vl > scrollBar.Maximum) vl = scrollBar.Maximum;
@@ -352,7 +359,7 @@ namespace FileRecoveryWizard.Controls.FullScan
 
             rectInControl = new System.Drawing.Rectangle(p.X, p.Y, 11, 11);
             int c = 0;
-            if (fs.BlocksInfo.ContainsKey((ulong)PointerBlock))
+            if (fs.BlocksInfo != null && fs.BlocksInfo.ContainsKey((ulong)PointerBlock))
             {
                 c = fs.BlocksInfo[(ulong)PointerBlock].Files.Count;
             }
@@ -366,7 +373,7 @@ namespace FileRecoveryWizard.Controls.FullScan
                     tempblock = PointerBlock;
                 }
                 else return;
-                if (!fs.BlocksInfo.ContainsKey((ulong)PointerBlock)) return;
+                if (fs.BlocksInfo == null || !fs.BlocksInfo.ContainsKey((ulong)PointerBlock)) return;
                 if (fs.BlocksInfo[(ulong)PointerBlock].IsFree)
                     lblCursorInf.Text = String.Format(Constants.FullScan_MouseSelectedBlock, PointerBlock);
                 else
@@ -397,7 +404,7 @@ namespace FileRecoveryWizard.Controls.FullScan
         {
             #region координаты ПКМ
             if (!(PointerBlock < MaxThumbs)) return;
-            if (fs.BlocksInfo.ContainsKey((ulong)PointerBlock))
+            if (fs.BlocksInfo != null && fs.BlocksInfo.ContainsKey((ulong)PointerBlock))
             {
                 frmBlockInformation frmB = new frmBlockInformation(fs, (ulong)PointerBlock);
                 frmB.ShowDialog(frmMain.myForm);

@@ -118,7 +118,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
         /// <summary>
         /// UI thread. Subscribes to the explorer tree events before CreateTreeFull runs, so the ok
         /// or error event cannot be missed. ScanComplete unsubscribes them, so repeated scans do
-        /// not stack handlers.
+        /// not stack handlers. A failure here ends the scan as a tree error.
         /// </summary>
         private  void ProgressFinish()
         {
@@ -133,7 +133,10 @@ namespace FileRecoveryWizard.Controls.LiteScan
                 frmMain.wizard.scanresultStep.ucDriveExplorer1.CreateTreeFull(frmMain.wizard.scanresultStep.ucDriveExplorer1.FullElements);
 
             }
-            catch { }
+            catch
+            {
+                ucDriveExplorer1_createtreeError(this, EventArgs.Empty);
+            }
 
         }
 
@@ -142,29 +145,30 @@ namespace FileRecoveryWizard.Controls.LiteScan
             if (this.InvokeRequired)
                 this.Invoke(new MethodInvoker(delegate
                 {
-                    ScanComplete("File System scan completed.");
+                    ScanComplete("File System scan completed.", true);
                 }));
             else
             {
-                ScanComplete("File System scan completed.");
+                ScanComplete("File System scan completed.", true);
             }
         }
 
         /// <summary>
         /// Shared end point for both tree results. It re-enables navigation and, when a file system
-        /// was found, records the scanned drive and moves the wizard one step forward.
+        /// was found and its tree was built (ok), marks the scan complete and moves the wizard one
+        /// step forward.
         /// </summary>
-        private  void ScanComplete(string txt)
+        private  void ScanComplete(string txt, bool ok)
         {
             try
             {
                 frmMain.wizard.scanresultStep.ucDriveExplorer1.createtreeError -= new EventHandler(ucDriveExplorer1_createtreeError);
                 frmMain.wizard.scanresultStep.ucDriveExplorer1.createtreeOk -= new EventHandler(ucDriveExplorer1_createtreeOk);
-                scancomlete = true;
+                scancomlete = ok;
                 timerU.Stop();
                 progressBar.Style = ProgressBarStyle.Blocks; progressBar.Value = progressBar.Maximum;
                 btnStart.Enabled = true; btnStop.Enabled = false;
-                frmMain.myForm.btnBack.Enabled = true; frmMain.myForm.btnNext.Enabled = true;
+                frmMain.myForm.btnBack.Enabled = true; frmMain.myForm.btnNext.Enabled = ok;
                 frmMain.myForm.mylog.CreateMessage(txt, LogType.system);
             
                 if (FS_total == null)
@@ -175,8 +179,8 @@ namespace FileRecoveryWizard.Controls.LiteScan
                 {
                     drv = Settings.SelectedDrive;
                     labelElements.Text = string.Format(Constants.LiteScan_Elements, FS_total.TotalElements);
-                    // Advances the wizard to the result step.
-                    frmMain.wizard.Step += 1;
+                    // Advances the wizard to the result step, unless building the tree failed.
+                    if (ok) frmMain.wizard.Step += 1;
                 }
             }
             catch { }
@@ -187,11 +191,11 @@ namespace FileRecoveryWizard.Controls.LiteScan
             if (this.InvokeRequired)
                 this.Invoke(new MethodInvoker(delegate
                 {
-                    ScanComplete("File System scan Error.");
+                    ScanComplete("File System scan Error.", false);
                 }));
             else
             {
-                ScanComplete("File System scan Error.");
+                ScanComplete("File System scan Error.", false);
             }
         }
 

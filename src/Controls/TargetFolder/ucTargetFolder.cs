@@ -80,7 +80,7 @@ namespace FileRecoveryWizard.Controls.TargetFolder
         /// <summary>
         /// Saves the typed folder into settings and returns true only when the wizard may proceed.
         /// Order matters: the same-disk warning is shown before any existence check or folder
-        /// creation.
+        /// creation; a folder confirmed there is then checked and created like any other.
         /// </summary>
         public bool DetectFolder()
         {
@@ -93,10 +93,9 @@ namespace FileRecoveryWizard.Controls.TargetFolder
             {
                 return false;
             }
-            else if (Settings.SelectedDrive.Name.ToLower() == drive)
+            else if (Settings.SelectedDrive.Name.ToLower() == drive && MessageBox.Show(frmMain.myForm, Constants.TARGET_FOLDER_SAMEDISK1, Constants.TARGET_FOLDER_SAMEDISK2, MessageBoxButtons.OKCancel) == DialogResult.Cancel)
             {
-                if (MessageBox.Show(frmMain.myForm, Constants.TARGET_FOLDER_SAMEDISK1, Constants.TARGET_FOLDER_SAMEDISK2, MessageBoxButtons.OKCancel) == DialogResult.Cancel) return false;
-                else return true;
+                return false;
             }
             else if (Directory.Exists(Settings.settings.RecoveryPath)) return true;
             else
@@ -173,6 +172,7 @@ namespace FileRecoveryWizard.Controls.TargetFolder
             // The settings dialog may change the temp folder, so the read-only box is refreshed
             // once it closes.
             tbTempFolder.Text = Settings.settings.TempFolder;
+            frmset.Dispose();
         }
 
         private void btnBrowse_Click_1(object sender, EventArgs e)

@@ -72,10 +72,12 @@ namespace FileRecoveryWizard.Controls.ucDrives
             labWait.Visible = false;
             try
             {
-                // Result is null when ScanDrivers threw, because DoWork swallows the exception.
-                // The catch then skips the rest, and the panel is still shown with whatever tree
-                // it held.
-                TreeModel ee = (TreeModel)(e.Result as TreeModel);
+                // Result is the exception when ScanDrivers threw: it is shown, and the tree gets an
+                // empty model, so drive images can still be loaded. Selecting the missing root row
+                // then throws, and the catch skips the rest.
+                Exception error = e.Result as Exception;
+                if (error != null) MessageBox.Show(frmMain.myForm, error.Message, Constants.RECOVERY_FOLDER_ERROR_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                TreeModel ee = (TreeModel)(e.Result as TreeModel) ?? new TreeModel();
                 treeDrives.Model = ee;
                 treeDrives.Root.ExpandAll();
                 // Selecting the root row raises SelectionChanged. The root carries no Drive, so
@@ -91,11 +93,14 @@ namespace FileRecoveryWizard.Controls.ucDrives
         {
             try
             {
-                // This runs off the UI thread. Any exception leaves e.Result unset rather than
-                // reaching RunWorkerCompleted as an error.
+                // This runs off the UI thread. Any exception is handed to RunWorkerCompleted as
+                // e.Result, which shows it there.
                 e.Result = ScanDrivers();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                e.Result = ex;
+            }
         }
         /// <summary>
         /// The designer binds columns by DataPropertyName to "FS", "Label", "Start" and "Size".
@@ -224,6 +229,8 @@ namespace FileRecoveryWizard.Controls.ucDrives
             Settings.SelectedDrive = d;
             if (d != null)
             {
+                // The controls taken off the panel are freed; the drive map is kept for reuse.
+                foreach (Control c in new System.Collections.ArrayList(pnlRight.Controls)) if (c != driveMap) c.Dispose();
                 pnlRight.Controls.Clear();
                 if (!(d is ImageDrive))
                 {
@@ -259,6 +266,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             else
                 if (!ss.Contains("ucWelcome"))
                 {
+                    foreach (Control c in new System.Collections.ArrayList(pnlRight.Controls)) if (c != driveMap) c.Dispose();
                     pnlRight.Controls.Clear();
                     ucWelcome ww = new ucWelcome();
                     ww.Dock = DockStyle.Fill;
