@@ -11,7 +11,7 @@ namespace FileRecoveryWizard.Tests
 {
     public class DrivePageTests
     {
-        /// <summary>Job 2: disks, partitions (primary FAT16 and NTFS, an extended one with FAT16 and
+        /// <summary>Disks, partitions (primary FAT16 and NTFS, an extended one with FAT16 and
         /// FAT32 logical drives) and a disk without a partition table, as the drive page lists them.</summary>
         [Fact]
         public void DrivePage_ListsDisksPartitionsLogicalDrives_AndSelectionShowsMap()

@@ -47,7 +47,7 @@ namespace FileRecoveryWizard.Tests
             foreach (var o in originals) Assert.Contains(files, f => File.ReadAllBytes(f).SequenceEqual(o));
         }
 
-        /// <summary>Job 6: the full scan of a FAT16 volume finds the deleted JPEG and PNG where
+        /// <summary>The full scan of a FAT16 volume finds the deleted JPEG and PNG where
         /// their clusters lie, under the full-scan folders and in the type view, recoverable.</summary>
         [Fact]
         public void FullScan_Fat16DeletedPictures_FoundAndRecovered()

@@ -16,7 +16,7 @@ namespace FileRecoveryWizard.Tests
             return frmMain.wizard.scanresultStep.ucDriveExplorer1.FullElements.Values.Single(e => e.Name == name);
         }
 
-        /// <summary>Job 4: the lite scan lists every folder and file, existing and deleted, with its
+        /// <summary>The lite scan lists every folder and file, existing and deleted, with its
         /// name, size and place, on each file system.</summary>
         [Theory]
         [InlineData("FAT16")]

@@ -24,7 +24,7 @@ namespace FileRecoveryWizard.Tests
             return dir;
         }
 
-        /// <summary>Job 3: DetectFolder's branches, in the order the page checks them.</summary>
+        /// <summary>DetectFolder's branches, in the order the page checks them.</summary>
         [Fact]
         public void DetectFolder_EmptySameDriveExistingCreatedAndFailing()
         {

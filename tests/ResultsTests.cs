@@ -48,7 +48,7 @@ namespace FileRecoveryWizard.Tests
             return dir;
         }
 
-        /// <summary>Job 5: Recover copies the ticked files, and the files below a ticked folder,
+        /// <summary>Recover copies the ticked files, and the files below a ticked folder,
         /// byte for byte below their folder path; without KeepFolderStructure into one folder.</summary>
         [Fact]
         public void Recover_TickedFilesAndFolders_ByteForByte()

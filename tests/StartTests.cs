@@ -10,7 +10,7 @@ namespace FileRecoveryWizard.Tests
 {
     public class StartTests
     {
-        /// <summary>Job 1: the program's start checks the stored key again, shows the trial dialog,
+        /// <summary>The program's start checks the stored key again, shows the trial dialog,
         /// refuses a typed and an empty key, and then shows the drive page.</summary>
         [Fact]
         public void Start_UnregisteredCopy_TrialRefusesKeys_ThenDrivePage()
