@@ -72,7 +72,7 @@ namespace FileRecoveryWizard.Tests
             Assert.Equal(new[] { ".jpg", ".png" }, found.Select(f => f.Extension));
             Assert.Equal(deleted.Select(d => fs.FirstDataSector + (d.FirstCluster - 2) * fs.SectorsInCluster), found.Select(f => f.FirstFileSector));
             Assert.All(found, f => Assert.Equal(888UL, Explorer.FullElements[f.ParentDirectoryID].ParentDirectoryID));
-            Assert.All(found, f => Assert.Contains(f.FileReference, Explorer.FullElements[f.ParentType___ID].ReservedFilesInFolder));
+            Assert.All(found, f => Assert.Contains(f.FileReference, Explorer.FullElements[f.ParentTypeID].ReservedFilesInFolder));
             Assert.Equal(1UL, Explorer.FullElements[333].ParentDirectoryID);
             RecoverAndCompare(dir, jpg, png);
 

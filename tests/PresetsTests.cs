@@ -48,7 +48,7 @@ namespace FileRecoveryWizard.Tests
                 Assert.True(Directory.Exists(Settings.settings.RecoveryPath));
             }
             finally { Environment.CurrentDirectory = cwd; }
-            Assert.Equal(2, Ui.Answered.Count(a => a.StartsWith(Classes.Constants.TARGET_FOLDER_SAMEDISK2)));
+            Assert.Equal(2, Ui.Answered.Count(a => a.StartsWith(Classes.Constants.TARGET_FOLDER_SAMEDISK_TITLE)));
             Assert.Equal(@"C:\Recovered" + Path.DirectorySeparatorChar, Settings.settings.RecoveryPath);
 
             Ui.Answered.Clear();

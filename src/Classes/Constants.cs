@@ -22,25 +22,25 @@ namespace FileRecoveryWizard.Classes
         public const string BROWSE_BUTTON_TEXT = "Browse...";
         public const string TARGET_FOLDER_HINT = "Never save recovered files to the same logical disk where they are recovered from as this may cause unpredictable results and loss of data!";
         public const string TARGET_FOLDER_CHECK = "Keep the folder structure";
-        public const string TARGET_FOLDER_SAMEDISK1 = "The target folder is on the drive you are recovering files from. Writing there may overwrite the files you want to recover. Continue anyway?";
-        public const string TARGET_FOLDER_SAMEDISK2 = "Warning";
+        public const string TARGET_FOLDER_SAMEDISK = "The target folder is on the drive you are recovering files from. Writing there may overwrite the files you want to recover. Continue anyway?";
+        public const string TARGET_FOLDER_SAMEDISK_TITLE = "Warning";
         /// <summary>{0}: the folder path.</summary>
         public const string RECOVERY_FOLDER_ERROR = "The folder \"{0}\" cannot be created. Please choose another target folder.";
         public const string RECOVERY_FOLDER_ERROR_TITLE = "Error";
         public const string stepPreset_ShowEmpty = "Do not show empty folders";
         public const string stepPreset_ShowExists = "Do not show existing files";
-        public const string stepPreset_lbl1 = "File list view options:";
-        public const string stepPreset_lbl2 = "Temporary folder:";
+        public const string stepPreset_lblViewOptions = "File list view options:";
+        public const string stepPreset_lblTempFolder = "Temporary folder:";
         public const string stepPreset_chkDeleted = "Mark deleted files for recovery";
         public const string stepPreset_btnSettings = "&Settings...";
 
         // Settings dialog and the scan-abort question
-        public const string Settings_tb1 = "Confirm scan abort";
-        public const string Settings_tb1_2 = "Do you really want to stop the scan?";
+        public const string Settings_ConfirmScanAbort = "Confirm scan abort";
+        public const string Settings_ConfirmScanAbortQuestion = "Do you really want to stop the scan?";
 
         // Lite scan page (ucLiteScan)
         public const string LiteScan_lblProgress = "Scan progress:";
-        public const string LiteScan_lblSelVov = "Selected volume:";
+        public const string LiteScan_lblSelectedVolume = "Selected volume:";
         /// <summary>{0}: elements found so far.</summary>
         public const string LiteScan_Elements = "Found {0} Elements";
 

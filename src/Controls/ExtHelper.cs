@@ -57,12 +57,12 @@ namespace FileRecoveryWizard.Controls
             fileInfo = new Windows32.SHFILEINFO();
             h = Windows32.SHGetFileInfo(Filename, 0, ref fileInfo, (uint)System.Runtime.InteropServices.Marshal.SizeOf(fileInfo), 1);
             if (h == IntPtr.Zero) return null;
-            Icon xxx = Icon.FromHandle(fileInfo.hIcon);
-            Bitmap yyy = xxx.ToBitmap();
+            Icon icon = Icon.FromHandle(fileInfo.hIcon);
+            Bitmap bitmap = icon.ToBitmap();
             // The bitmap is a copy; the icon and the shell's handle are freed.
-            xxx.Dispose();
+            icon.Dispose();
             Windows32.DestroyIcon(fileInfo.hIcon);
-            return yyy;
+            return bitmap;
         }
 
         public static void CreateIcoList()
@@ -94,12 +94,12 @@ namespace FileRecoveryWizard.Controls
                     newFd.Extension = item;
                     RegistryKey ext = key.OpenSubKey(item);
                     string[] valueNames = ext.GetValueNames();
-                    foreach (var key2 in valueNames)
+                    foreach (var valueName in valueNames)
                     {
-                        switch (key2)
+                        switch (valueName)
                         {
                             case "":
-                                newFd.Description = ext.GetValue(key2).ToString();
+                                newFd.Description = ext.GetValue(valueName).ToString();
                                 try
                                 {
                                     // The default value names another key whose default value is
@@ -115,7 +115,7 @@ namespace FileRecoveryWizard.Controls
                                 catch { }
                                 break;
                             case "PerceivedType":
-                                newFd.Group = ext.GetValue(key2).ToString();
+                                newFd.Group = ext.GetValue(valueName).ToString();
                                 if (newFd.Group.Length > 0)
                                     newFd.Group = newFd.Group[0].ToString().ToUpper() + newFd.Group.Remove(0, 1);
                                 break;

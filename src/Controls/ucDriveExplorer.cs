@@ -33,7 +33,7 @@ namespace FileRecoveryWizard.Controls
         public bool ShowDriveHex { get; set; }
         public bool ShowHexFile { get; set; }
         public bool ShowProperty { get; set; }
-        public bool ShowStatisticDive { get; set; }
+        public bool ShowStatisticDrive { get; set; }
         public bool InitComplete { get; set; }
 
         private bool showPreview = true;

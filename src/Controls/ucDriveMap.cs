@@ -167,7 +167,7 @@ namespace FileRecoveryWizard.Controls
             // Minimum box width: the disk width, less padding per partition, split evenly and
             // capped at 50 pixels, never below 1. Example: width 600 with 3 partitions gives
             // (600-12)/3 = 196, capped to 50.
-            int pad_size = Math.Max(1, Math.Min(50, (root.Rectangle.Width - root.GetPartitionDrives().Count * part_padding) / root.GetPartitionDrives().Count));
+            int min_size = Math.Max(1, Math.Min(50, (root.Rectangle.Width - root.GetPartitionDrives().Count * part_padding) / root.GetPartitionDrives().Count));
             int parts_size = 0;
             int rest_size;
             PartitionDrive pdisk;
@@ -178,8 +178,8 @@ namespace FileRecoveryWizard.Controls
             foreach (PartitionDrive item in root.GetPartitionDrives())
             {
                 pdisk = item;
-                size = Math.Max(pad_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) - part_padding);
-                if (size <= pad_size)
+                size = Math.Max(min_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) - part_padding);
+                if (size <= min_size)
                     parts_size += size;
             }
 
@@ -199,11 +199,11 @@ namespace FileRecoveryWizard.Controls
                 // Width proportional to partition size over disk size, less padding; partitions
                 // above the minimum are rescaled against the remaining width so tiny ones still
                 // show.
-                size = Math.Max(pad_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) - part_padding); //chunk width
+                size = Math.Max(min_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) - part_padding); //chunk width
 
-                if (size > pad_size)
+                if (size > min_size)
                 {
-                    size = Math.Max(pad_size, (int)((double)rest_size / (double)root.Size * pdisk.Size) - part_padding);
+                    size = Math.Max(min_size, (int)((double)rest_size / (double)root.Size * pdisk.Size) - part_padding);
                 }
 
                 p = borderPen;
@@ -240,7 +240,7 @@ namespace FileRecoveryWizard.Controls
         {
             // Same minimum-width rule as for partitions, using disk_padding and the logical drive
             // count.
-            int pad_size = Math.Max(1, Math.Min(50, (part.Rectangle.Width - part.GetLogicalDrives().Count * disk_padding) / part.GetLogicalDrives().Count));
+            int min_size = Math.Max(1, Math.Min(50, (part.Rectangle.Width - part.GetLogicalDrives().Count * disk_padding) / part.GetLogicalDrives().Count));
             int parts_size = 0;
             int rest_size;
             LogicalDrive ldisk;
@@ -249,8 +249,8 @@ namespace FileRecoveryWizard.Controls
             foreach (LogicalDrive item in part.GetLogicalDrives())
             {
                 ldisk = item;
-                size = Math.Max(pad_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) - disk_padding);
-                if (size <= pad_size)
+                size = Math.Max(min_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) - disk_padding);
+                if (size <= min_size)
                     parts_size += size;
             }
 
@@ -267,11 +267,11 @@ namespace FileRecoveryWizard.Controls
 
                 textFontBrush = SystemBrushes.ControlText;
 
-                size = Math.Max(pad_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) - disk_padding); //chunk width
+                size = Math.Max(min_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) - disk_padding); //chunk width
 
-                if (size > pad_size)
+                if (size > min_size)
                 {
-                    size = Math.Max(pad_size, (int)((double)rest_size / (double)part.Size * ldisk.Size) - disk_padding);
+                    size = Math.Max(min_size, (int)((double)rest_size / (double)part.Size * ldisk.Size) - disk_padding);
                 }
 
 
@@ -291,8 +291,8 @@ namespace FileRecoveryWizard.Controls
                 g.FillRectangle(b, ldisk.Rectangle);
                 // Used bytes are size minus free space; the shaded strip scales them to the box
                 // width. Example: 100 px box, 40 of 100 GB used gives 40-2 = 38, drawn 37 px wide.
-                long brush_size = (long)(ldisk.Size - ldisk.FreeSpace);
-                int chunk_size = Math.Max(1, (int)((double)ldisk.Rectangle.Width / (double)ldisk.Size * brush_size) - 2);
+                long used_size = (long)(ldisk.Size - ldisk.FreeSpace);
+                int chunk_size = Math.Max(1, (int)((double)ldisk.Rectangle.Width / (double)ldisk.Size * used_size) - 2);
                 Rectangle r = new Rectangle(ldisk.Rectangle.X, ldisk.Rectangle.Y, Math.Max(1, chunk_size - 1), Math.Max(1, ldisk.Rectangle.Height));
 
                 g.FillRectangle(backgroundDataBrush, r);

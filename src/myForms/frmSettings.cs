@@ -37,7 +37,7 @@ namespace FileRecoveryWizard.myForms
             tabGeneral.Name = "tabGeneral";
             chkConfirmScanAbort = new CheckBox();
             chkConfirmScanAbort.Name = "chkConfirmScanAbort";
-            chkConfirmScanAbort.Text = Constants.Settings_tb1;
+            chkConfirmScanAbort.Text = Constants.Settings_ConfirmScanAbort;
             chkConfirmScanAbort.Location = new Point(12, 16);
             chkConfirmScanAbort.Size = new Size(400, 22);
             chkConfirmScanAbort.Checked = Settings.settings.ConfirmScanAbort;

@@ -16,7 +16,7 @@ namespace TestEDT
         public bool IsDeleted { get; set; }
         public long Size { get; set; }
         public List<ulong> ReservedFilesInFolder { get; set; } = new List<ulong>();
-        public ulong ParentType___ID { get; set; }
+        public ulong ParentTypeID { get; set; }
         public bool IsIncludeDeleted { get; set; }
         public bool InFullScan { get; set; }
         public ulong FirstFileSector { get; set; }

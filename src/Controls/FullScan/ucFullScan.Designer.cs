@@ -6,7 +6,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 			}
 		}
 		private TestEDT.FileSystem fs;
-		private System.Windows.Forms.Timer t;
+		private System.Windows.Forms.Timer timer;
 		private System.Threading.Thread worker;
 		private delegate void fullscan_DisableStop();
 		private delegate void fullscan_RunWorkerCompleted();
@@ -54,7 +54,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 			lblBad.Text = FileRecoveryWizard.Classes.Constants.FullScan_lblBadSectors;
 			label1.Text = FileRecoveryWizard.Classes.Constants.FullScan_lblPartitionTable;
 			scrollBar.Value = 0;
-			tt.InitialDelay = 500;
+			toolTip.InitialDelay = 500;
 			progress.Maximum = (int)TotalBlock;
 			progress.Value = 0;
 			progress.Visible = true;
@@ -78,10 +78,10 @@ namespace FileRecoveryWizard.Controls.FullScan {
 			worker = new System.Threading.Thread(new System.Threading.ThreadStart(this.fullscan_DoWork));
 			worker.Priority = System.Threading.ThreadPriority.Lowest;
 			worker.Start();
-			t = new System.Windows.Forms.Timer();
-			t.Tick += new System.EventHandler(t_Tick);
-			t.Interval = 500;
-			t.Start();
+			timer = new System.Windows.Forms.Timer();
+			timer.Tick += new System.EventHandler(timer_Tick);
+			timer.Interval = 500;
+			timer.Start();
 		}
 		void myForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e) {
 			IsProgress = false;
@@ -92,7 +92,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 		void fs_FullScanCompleted(object sender, System.EventArgs e) {
 			this.fullscan_RunWorkerCompleted_proc();
 		}
-		void t_Tick(object sender, System.EventArgs e) {
+		void timer_Tick(object sender, System.EventArgs e) {
 			lblInfo.Text = string.Format(FileRecoveryWizard.Classes.Constants.FullScan_ScanProgress, fs.SectorsDone / (fs.SectorsInBlock > 0 ? fs.SectorsInBlock : 1), TotalBlock, fs.SectorsDone, fs.TotalSectors);
 			lblEntry.Text = string.Format(FileRecoveryWizard.Classes.Constants.FullScan_KnownTypes, fs.TotalFullScanFiles);
 			lblBad.Text = string.Format(FileRecoveryWizard.Classes.Constants.FullScan_BadSectors, 0);
@@ -127,8 +127,8 @@ namespace FileRecoveryWizard.Controls.FullScan {
 			}
 			else {
 				this.fullscan_DisableStop_proc();
-				t.Stop();
-				t.Dispose();
+				timer.Stop();
+				timer.Dispose();
 				drvExplorer.InitComplete = true;
 				progress.Visible = false;
 				panelsep.Visible = progress.Visible;
@@ -137,7 +137,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 					drvExplorer.IsFullScan = false;
 				}
 				else {
-					this.t_Tick(new object(), new System.EventArgs());
+					this.timer_Tick(new object(), new System.EventArgs());
 					lblProgress.Text = FileRecoveryWizard.Classes.Constants.FullScan_ScanCompleted;
 					if (!drvExplorer.FullElements.ContainsKey(333)) {
 						TestEDT.FileInformation fil = new TestEDT.FileInformation();
@@ -402,7 +402,7 @@ namespace FileRecoveryWizard.Controls.FullScan {
 			this.scrollBar.Name = "scrollBar";
 			this.scrollBar.Size = new System.Drawing.Size(17, 394);
 			this.scrollBar.TabIndex = 3;
-			this.scrollBar.ValueChanged += new System.EventHandler(this.vScrollBar1_ValueChanged);
+			this.scrollBar.ValueChanged += new System.EventHandler(this.scrollBar_ValueChanged);
 			this.panel2.Controls.Add(this.lblCursorInf);
 			this.panel2.Controls.Add(this.lblInfo);
 			this.panel2.Controls.Add(this.pictureBox1);

@@ -30,8 +30,9 @@ namespace FileRecoveryWizard.Controls.FullScan
             }
             else
             {
-                // If the panel size is unchanged, the existing bitmap is only repainted. t_Tick
-                // and w_DoWork reset tempSize to 0x0 so that the next call rebuilds the bitmap.
+                // If the panel size is unchanged, the existing bitmap is only repainted. timer_Tick
+                // and resetWorker_DoWork reset tempSize to 0x0 so that the next call rebuilds the
+                // bitmap.
                 if (tempSize != panelMap.Size)
                 {
                     tempSize = panelMap.Size;
@@ -107,8 +108,8 @@ namespace FileRecoveryWizard.Controls.FullScan
         {
             long VisibleThumb = GetVisibleThumb;
             int ThumbInLine = GetThumbInLine;
-            Point z = new Point(panelMap.Width > 0 ? panelMap.Width : 1, panelMap.Height > 0 ? panelMap.Height : 1);
-            Bitmap mapBitmap = new Bitmap(z.X, z.Y);
+            Point mapSize = new Point(panelMap.Width > 0 ? panelMap.Width : 1, panelMap.Height > 0 ? panelMap.Height : 1);
+            Bitmap mapBitmap = new Bitmap(mapSize.X, mapSize.Y);
             Graphics mapCreator = Graphics.FromImage(mapBitmap);
 
             mapCreator.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
@@ -398,7 +399,7 @@ namespace FileRecoveryWizard.Controls.FullScan
         }
         #endregion
         #region blockinfo
-        private ToolTip tt = new ToolTip();
+        private ToolTip toolTip = new ToolTip();
         long tempblock = -1;
         void panelMap_MouseClick(object sender, MouseEventArgs e)
         {
@@ -415,22 +416,22 @@ namespace FileRecoveryWizard.Controls.FullScan
         #endregion
         #region scroll
 
-        void vScrollBar1_ValueChanged(object sender, EventArgs e)
+        void scrollBar_ValueChanged(object sender, EventArgs e)
         {
             // tempSize is reset on a worker thread, and the map is rebuilt in the completion
             // handler. Without the reset, CreateMap would only repaint the old rows.
-            BackgroundWorker b = new BackgroundWorker();
-            b.DoWork += new DoWorkEventHandler(w_DoWork);
-            b.RunWorkerCompleted += new RunWorkerCompletedEventHandler(w_RunWorkerCompleted);
-            b.RunWorkerAsync();
+            BackgroundWorker resetWorker = new BackgroundWorker();
+            resetWorker.DoWork += new DoWorkEventHandler(resetWorker_DoWork);
+            resetWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(resetWorker_RunWorkerCompleted);
+            resetWorker.RunWorkerAsync();
         }
 
-        void w_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void resetWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             CreateMap();
         }
 
-        void w_DoWork(object sender, DoWorkEventArgs e)
+        void resetWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             tempSize = new Size(0, 0);
         }

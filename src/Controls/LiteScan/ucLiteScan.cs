@@ -26,7 +26,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
         /// True only after ScanComplete has run for the drive in drv. Init clears it when the
         /// selected drive changes, so the next Init rescans.
         /// </summary>
-        public bool scancomlete = false;
+        public bool scanCompleted = false;
         public Drive drv = null;
 
         private long drvSize=0;
@@ -45,7 +45,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
             btnStart.Text = Constants.FullScan_btnStart;
             btnStop.Text = Constants.FullScan_btnStop;
             lblProgress.Text = Constants.LiteScan_lblProgress;
-            lblSelectedVolume.Text = Constants.LiteScan_lblSelVov;
+            lblSelectedVolume.Text = Constants.LiteScan_lblSelectedVolume;
             
             this.Dock = DockStyle.Fill;
             timerU.Tick += new EventHandler(timerU_Tick);
@@ -78,14 +78,14 @@ namespace FileRecoveryWizard.Controls.LiteScan
                 if (drv == Settings.SelectedDrive)
                 {}
                 else
-                    scancomlete = false;
+                    scanCompleted = false;
             }
 
-            frmMain.myForm.btnNext.Enabled = scancomlete;
+            frmMain.myForm.btnNext.Enabled = scanCompleted;
 
             lblVolumeName.Text = string.Format("{0}", Settings.SelectedDrive.GetDriveName());
 
-                if (!scancomlete)
+                if (!scanCompleted)
                 {          
                     Scan();
                 }
@@ -104,7 +104,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
         private void Scan()
         {
             frmMain.wizard.scanresultStep.ucDriveExplorer1.IsFullScan = false;
-            scancomlete = false;
+            scanCompleted = false;
             frmMain.myForm.btnBack.Enabled = false; frmMain.myForm.btnNext.Enabled = false;
             progressBar.Style = ProgressBarStyle.Marquee;
             timerU.Start();
@@ -164,7 +164,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
             {
                 frmMain.wizard.scanresultStep.ucDriveExplorer1.createtreeError -= new EventHandler(ucDriveExplorer1_createtreeError);
                 frmMain.wizard.scanresultStep.ucDriveExplorer1.createtreeOk -= new EventHandler(ucDriveExplorer1_createtreeOk);
-                scancomlete = ok;
+                scanCompleted = ok;
                 timerU.Stop();
                 progressBar.Style = ProgressBarStyle.Blocks; progressBar.Value = progressBar.Maximum;
                 btnStart.Enabled = true; btnStop.Enabled = false;
@@ -302,7 +302,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
         {
             if (Settings.settings.ConfirmScanAbort)
             {
-                if (MessageBox.Show(frmMain.myForm, Constants.Settings_tb1_2, Constants.Settings_tb1, MessageBoxButtons.OKCancel) != DialogResult.OK) return;
+                if (MessageBox.Show(frmMain.myForm, Constants.Settings_ConfirmScanAbortQuestion, Constants.Settings_ConfirmScanAbort, MessageBoxButtons.OKCancel) != DialogResult.OK) return;
             }
             // Aborting throws inside workerThread. Its catch block logs the failure and resets the
             // UI through ProgressStoped.

@@ -9,16 +9,16 @@ namespace FileRecoveryWizard.Controls.ResultScan
     /// </summary>
     class TypeFilter
     {
-        class rNode
+        class GroupNode
         {
             public TestEDT.FileInformation info = new TestEDT.FileInformation();
-            public Dictionary<string, ulong> dlist = new Dictionary<string, ulong>();
-            public rNode()
+            public Dictionary<string, ulong> subGroups = new Dictionary<string, ulong>();
+            public GroupNode()
             {
             }
         }
 
-        Dictionary<string, rNode> RootChilds = new Dictionary<string, rNode>();
+        Dictionary<string, GroupNode> Groups = new Dictionary<string, GroupNode>();
         Dictionary<ulong, TestEDT.FileInformation> elementsList = null;
 
         public TypeFilter(Dictionary<ulong, TestEDT.FileInformation> list)
@@ -78,15 +78,15 @@ namespace FileRecoveryWizard.Controls.ResultScan
                         keyName = t1;
                 }
 
-                rNode tmpNode;
-                if (!RootChilds.ContainsKey(keyName))
+                GroupNode tmpNode;
+                if (!Groups.ContainsKey(keyName))
                 {
-                    tmpNode = new rNode();
+                    tmpNode = new GroupNode();
                     tmpNode.info.FileReference = StartCounter;
                     tmpNode.info.ParentDirectoryID = 555;
                     tmpNode.info.Name = keyName;
                     StartCounter++;
-                    RootChilds.Add(keyName, tmpNode);
+                    Groups.Add(keyName, tmpNode);
                     elementsList[555].ReservedFilesInFolder.Add(tmpNode.info.FileReference);
                     elementsList.Add(tmpNode.info.FileReference, tmpNode.info);
                 }
@@ -102,22 +102,22 @@ namespace FileRecoveryWizard.Controls.ResultScan
 
                 keyDesc = _info.Name;
 
-                if (!RootChilds[keyName].dlist.ContainsKey(keyDesc))
+                if (!Groups[keyName].subGroups.ContainsKey(keyDesc))
                 {
                     _info.FileReference = StartCounter;
-                    RootChilds[keyName].info.ReservedFilesInFolder.Add(StartCounter);
-                    RootChilds[keyName].dlist.Add(keyDesc, StartCounter);
-                    _info.ParentDirectoryID = RootChilds[keyName].info.FileReference;
+                    Groups[keyName].info.ReservedFilesInFolder.Add(StartCounter);
+                    Groups[keyName].subGroups.Add(keyDesc, StartCounter);
+                    _info.ParentDirectoryID = Groups[keyName].info.FileReference;
                     elementsList.Add(StartCounter, _info);
                     StartCounter++;
                 }
-                ulong csid = RootChilds[keyName].dlist[keyDesc];
+                ulong subGroupId = Groups[keyName].subGroups[keyDesc];
 
-                tmp_list[i].ParentType___ID = elementsList[csid].FileReference;
-                elementsList[csid].ReservedFilesInFolder.Add(tmp_list[i].FileReference);
+                tmp_list[i].ParentTypeID = elementsList[subGroupId].FileReference;
+                elementsList[subGroupId].ReservedFilesInFolder.Add(tmp_list[i].FileReference);
 
                 if (tmp_list[i].IsDeleted)
-                    MarkParrent(tmp_list[i].ParentType___ID);
+                    MarkParent(tmp_list[i].ParentTypeID);
             }
         }
 
@@ -125,14 +125,14 @@ namespace FileRecoveryWizard.Controls.ResultScan
         /// Marks the node and its parents up to and including 555. Every parent on the chain must
         /// exist in elementsList.
         /// </summary>
-        void MarkParrent(ulong id)
+        void MarkParent(ulong id)
         {
             // An already-marked node means its parents were marked too.
             if (elementsList[id].IsIncludeDeleted) return;
             elementsList[id].IsIncludeDeleted = true;
             
             if (elementsList[id].FileReference != 555)
-                MarkParrent(elementsList[id].ParentDirectoryID);
+                MarkParent(elementsList[id].ParentDirectoryID);
         }
     }
 }

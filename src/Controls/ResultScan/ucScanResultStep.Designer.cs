@@ -43,7 +43,7 @@ namespace FileRecoveryWizard.Controls.ResultScan
             this.ucDriveExplorer1.ShowHexFile = false;
             this.ucDriveExplorer1.ShowPreview = true;
             this.ucDriveExplorer1.ShowProperty = false;
-            this.ucDriveExplorer1.ShowStatisticDive = false;
+            this.ucDriveExplorer1.ShowStatisticDrive = false;
             this.ucDriveExplorer1.Size = new System.Drawing.Size(817, 504);
             this.ucDriveExplorer1.TabIndex = 0;
             // 

@@ -36,8 +36,8 @@ namespace FileRecoveryWizard.Controls.TargetFolder
             chkFolderStructure.Checked = Settings.settings.KeepFolderStructure;
             chkEmpty.Text = Constants.stepPreset_ShowEmpty;
             chkExists.Text = Constants.stepPreset_ShowExists;
-            lblViewOptions.Text = Constants.stepPreset_lbl1;
-            lblTempFolder.Text = Constants.stepPreset_lbl2;
+            lblViewOptions.Text = Constants.stepPreset_lblViewOptions;
+            lblTempFolder.Text = Constants.stepPreset_lblTempFolder;
             chkDeleted.Text = Constants.stepPreset_chkDeleted;
             btnSetting.Text = Constants.stepPreset_btnSettings;
         }
@@ -93,7 +93,7 @@ namespace FileRecoveryWizard.Controls.TargetFolder
             {
                 return false;
             }
-            else if (Settings.SelectedDrive.Name.ToLower() == drive && MessageBox.Show(frmMain.myForm, Constants.TARGET_FOLDER_SAMEDISK1, Constants.TARGET_FOLDER_SAMEDISK2, MessageBoxButtons.OKCancel) == DialogResult.Cancel)
+            else if (Settings.SelectedDrive.Name.ToLower() == drive && MessageBox.Show(frmMain.myForm, Constants.TARGET_FOLDER_SAMEDISK, Constants.TARGET_FOLDER_SAMEDISK_TITLE, MessageBoxButtons.OKCancel) == DialogResult.Cancel)
             {
                 return false;
             }
@@ -155,7 +155,7 @@ namespace FileRecoveryWizard.Controls.TargetFolder
         /// </summary>
         private void chkEmpty_Click(object sender, EventArgs e)
         {
-            frmMain.wizard.litescanStep.scancomlete = false;
+            frmMain.wizard.litescanStep.scanCompleted = false;
         }
 
         private void chkDeleted_CheckedChanged(object sender, EventArgs e)

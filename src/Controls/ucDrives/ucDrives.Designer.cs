@@ -147,7 +147,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             this.miRemoveDriveImage.Name = "miRemoveDriveImage";
             this.miRemoveDriveImage.Size = new System.Drawing.Size(183, 22);
             this.miRemoveDriveImage.Text = "Remove Drive Image";
-            this.miRemoveDriveImage.Click += new System.EventHandler(this.miRemoveDI_Click);
+            this.miRemoveDriveImage.Click += new System.EventHandler(this.miRemoveDriveImage_Click);
             // 
             // toolStripMenuItem2
             // 

@@ -16,7 +16,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
     public partial class ucDrives : UserControl
     {
         BackgroundWorker worker;
-        ManagementEventWatcher w = null;
+        ManagementEventWatcher watcher = null;
         ucDriveMap driveMap;
         bool cancel = false;
         public ucDrives()
@@ -43,8 +43,8 @@ namespace FileRecoveryWizard.Controls.ucDrives
 
         private void myForm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            if (w != null)
-                w.Stop();
+            if (watcher != null)
+                watcher.Stop();
         }
         void myForm_dispose(object sender, EventArgs e)
         {
@@ -72,7 +72,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             labWait.Visible = false;
             try
             {
-                // Result is the exception when ScanDrivers threw: it is shown, and the tree gets an
+                // Result is the exception when ScanDrives threw: it is shown, and the tree gets an
                 // empty model, so drive images can still be loaded. Selecting the missing root row
                 // then throws, and the catch skips the rest.
                 Exception error = e.Result as Exception;
@@ -95,7 +95,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             {
                 // This runs off the UI thread. Any exception is handed to RunWorkerCompleted as
                 // e.Result, which shows it there.
-                e.Result = ScanDrivers();
+                e.Result = ScanDrives();
             }
             catch (Exception ex)
             {
@@ -158,7 +158,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
                 }
             }
         }
-        private TreeModel ScanDrivers()
+        private TreeModel ScanDrives()
         {
             TreeModel model = new TreeModel();
             MyNode n = new MyNode(Constants.Main_RootNode);
@@ -216,13 +216,13 @@ namespace FileRecoveryWizard.Controls.ucDrives
             if (treeDrives.SelectedNode == null) return;
             // SelectedNode is the view node. Its Tag is the model Node, whose Tag holds the Drive.
             Node n = (treeDrives.SelectedNode.Tag as Node);
-            string ss = "";
+            string shownPage = "";
             // This records what pnlRight shows now, so the welcome page is not rebuilt while it is
             // already visible.
             if (pnlRight.Controls.Count > 0)
             {
                 Control cc = pnlRight.Controls[0];
-                ss = cc.GetType().Name;
+                shownPage = cc.GetType().Name;
             }
             Drive d = n.Tag as Drive;
             // This is set to null for the root and the "Images" group, since they carry no Drive.
@@ -250,13 +250,13 @@ namespace FileRecoveryWizard.Controls.ucDrives
                     driveMap.SendToBack();
 
                 }
-                PropertyGrid pp = new PropertyGrid();
-                pp.SelectedObject = d;
-                pp.Dock = DockStyle.Fill;
-                pp.HelpVisible = false;
-                pp.ToolbarVisible = false;
-                pnlRight.Controls.Add(pp);
-                pp.BringToFront();
+                PropertyGrid grid = new PropertyGrid();
+                grid.SelectedObject = d;
+                grid.Dock = DockStyle.Fill;
+                grid.HelpVisible = false;
+                grid.ToolbarVisible = false;
+                pnlRight.Controls.Add(grid);
+                grid.BringToFront();
                 // Next is allowed only for a drive that reports a non-zero size.
                 if (d.Size != 0)
                     frmMain.myForm.btnNext.Enabled = true;
@@ -264,13 +264,13 @@ namespace FileRecoveryWizard.Controls.ucDrives
                     frmMain.myForm.btnNext.Enabled = false;
             }
             else
-                if (!ss.Contains("ucWelcome"))
+                if (!shownPage.Contains("ucWelcome"))
                 {
                     foreach (Control c in new System.Collections.ArrayList(pnlRight.Controls)) if (c != driveMap) c.Dispose();
                     pnlRight.Controls.Clear();
-                    ucWelcome ww = new ucWelcome();
-                    ww.Dock = DockStyle.Fill;
-                    pnlRight.Controls.Add(ww);
+                    ucWelcome welcome = new ucWelcome();
+                    welcome.Dock = DockStyle.Fill;
+                    pnlRight.Controls.Add(welcome);
                     if (frmMain.wizard.Step == 3)
                         frmMain.myForm.btnNext.Enabled = false;
                 }
@@ -315,33 +315,33 @@ namespace FileRecoveryWizard.Controls.ucDrives
             FileInfo fi = new FileInfo(d.FileName);
             im.Caption = fi.Name;
             im.Size = (ulong)fi.Length;
-            MyNode nn = new MyNode(im.Caption);
-            nn.FS = "";
-            nn.Image = frmMain.myForm.imageListTreeView.Images[2];
-            nn.Size = Utils.BytesToStr((long)im.Size);
-            nn.Tag = im;
+            MyNode imageNode = new MyNode(im.Caption);
+            imageNode.FS = "";
+            imageNode.Image = frmMain.myForm.imageListTreeView.Images[2];
+            imageNode.Size = Utils.BytesToStr((long)im.Size);
+            imageNode.Tag = im;
             // Images sit under one top-level "Images" group, created on the first load and found
             // by its text afterwards.
-            Node iii=new Node();
+            Node imagesNode=new Node();
             bool flag = false;
             foreach (Node i in model.Nodes)
             {
                 if (i.Text == "Images")
                 {
-                    iii = i;
+                    imagesNode = i;
                     flag = true;
                 }
             }
             if (!flag)
             {
-                iii = new Node("Images");
-                iii.Image = frmMain.myForm.imageListTreeView.Images[12];
-                model.Nodes.Add(iii);
+                imagesNode = new Node("Images");
+                imagesNode.Image = frmMain.myForm.imageListTreeView.Images[12];
+                model.Nodes.Add(imagesNode);
             }
-            iii.Nodes.Add(nn);
+            imagesNode.Nodes.Add(imageNode);
             treeDrives.ExpandAll();
             // Selecting the new node shows its properties. An ImageDrive gets no drive map.
-            treeDrives.SelectedNode = treeDrives.FindNodeByTag(nn);
+            treeDrives.SelectedNode = treeDrives.FindNodeByTag(imageNode);
         }
 
         private void rescanDrivesToolStripMenuItem_Click(object sender, EventArgs e)
@@ -354,7 +354,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             treeDrives.Refresh();
         }
 
-        private void miRemoveDI_Click(object sender, EventArgs e)
+        private void miRemoveDriveImage_Click(object sender, EventArgs e)
         {
             if (treeDrives.SelectedNode != null)
             {
