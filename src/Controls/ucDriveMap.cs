@@ -114,15 +114,13 @@ namespace FileRecoveryWizard.Controls
 
         public void DrawComputer(Graphics g)
         {
-            Pen p = borderPen;
-            Brush b = backgroundBrush;
             // One pixel is taken off width and height so the right and bottom border lines fall
             // inside the control; Math.Max keeps the box at least 1x1 when the control collapses.
             Rectangle r = new Rectangle(root_padding, root_padding,
                                                      Math.Max(1, Width - 1 - root_padding * 2), Math.Max(1, Height - 1 - root_padding * 2));
 
-            g.FillRectangle(b, r);
-            g.DrawRectangle(p, r);
+            g.FillRectangle(backgroundBrush, r);
+            g.DrawRectangle(borderPen, r);
             g.DrawString("Please select the drive.", textFont, textFontBrush, r, textFontFormat);
         }
 
@@ -170,14 +168,12 @@ namespace FileRecoveryWizard.Controls
             int min_size = Math.Max(1, Math.Min(50, (root.Rectangle.Width - root.GetPartitionDrives().Count * part_padding) / root.GetPartitionDrives().Count));
             int parts_size = 0;
             int rest_size;
-            PartitionDrive pdisk;
             int size;
 
             // First pass totals the width claimed by partitions pinned to the minimum so the rest
             // can be shared out by size.
-            foreach (PartitionDrive item in root.GetPartitionDrives())
+            foreach (PartitionDrive pdisk in root.GetPartitionDrives())
             {
-                pdisk = item;
                 size = Math.Max(min_size, (int)((double)root.Rectangle.Width / (double)root.Size * pdisk.Size) - part_padding);
                 if (size <= min_size)
                     parts_size += size;
@@ -190,9 +186,8 @@ namespace FileRecoveryWizard.Controls
             Pen p;
             Brush b;
 
-            foreach (PartitionDrive item in root.GetPartitionDrives())
+            foreach (PartitionDrive pdisk in root.GetPartitionDrives())
             {
-                pdisk = item;
 
                 textFontBrush = SystemBrushes.ControlText;
 
@@ -243,12 +238,10 @@ namespace FileRecoveryWizard.Controls
             int min_size = Math.Max(1, Math.Min(50, (part.Rectangle.Width - part.GetLogicalDrives().Count * disk_padding) / part.GetLogicalDrives().Count));
             int parts_size = 0;
             int rest_size;
-            LogicalDrive ldisk;
             int size;
 
-            foreach (LogicalDrive item in part.GetLogicalDrives())
+            foreach (LogicalDrive ldisk in part.GetLogicalDrives())
             {
-                ldisk = item;
                 size = Math.Max(min_size, (int)((double)part.Rectangle.Width / (double)part.Size * ldisk.Size) - disk_padding);
                 if (size <= min_size)
                     parts_size += size;
@@ -261,9 +254,8 @@ namespace FileRecoveryWizard.Controls
             Pen p;
             Brush b;
 
-            foreach (LogicalDrive item in part.GetLogicalDrives())
+            foreach (LogicalDrive ldisk in part.GetLogicalDrives())
             {
-                ldisk = item;
 
                 textFontBrush = SystemBrushes.ControlText;
 

@@ -354,8 +354,7 @@ namespace FileRecoveryWizard.Controls.FullScan
                 entry = false;
             }
             else entry = true;
-            long currBlock = GetFirstVisibleBlock + ((p.Y / 11) * GetThumbInLine + p.X / 11);
-            PointerBlock = currBlock;
+            PointerBlock = GetFirstVisibleBlock + ((p.Y / 11) * GetThumbInLine + p.X / 11);
             #endregion
 
             rectInControl = new System.Drawing.Rectangle(p.X, p.Y, 11, 11);

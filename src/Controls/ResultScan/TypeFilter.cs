@@ -50,9 +50,6 @@ namespace FileRecoveryWizard.Controls.ResultScan
 
         public void CreateTree()
         {
-            string t1 = Constants.DriveExplorer_UnknownGroup;
-            string t2 = Constants.DriveExplorer_OtherType;
-
             // Work on a copy, because the loop adds group and sub-group entries to elementsList.
             List<TestEDT.FileInformation> tmp_list = new List<TestEDT.FileInformation>(
                     elementsList.Values);
@@ -66,16 +63,16 @@ namespace FileRecoveryWizard.Controls.ResultScan
                 if (!tmp_list[i].IsFile) continue;
                 string ext = tmp_list[i].Extension;
                 string keyDesc = "";
-                string keyName = t1;
+                string keyName = Constants.DriveExplorer_UnknownGroup;
 
-                // Lookup is by lower-cased extension. An unknown or empty extension goes to t1
-                // with description t2.
+                // Lookup is by lower-cased extension. An unknown or empty extension goes to the
+                // unknown group with the other-type description.
                 if (ExtHelper.File_Descriptions.ContainsKey(ext.ToLower()))
                 {
                     keyDesc = ExtHelper.File_Descriptions[ext.ToLower()].Description;
                     keyName = ExtHelper.File_Descriptions[ext.ToLower()].Group;
                     if (keyName.Trim() == "")
-                        keyName = t1;
+                        keyName = Constants.DriveExplorer_UnknownGroup;
                 }
 
                 GroupNode tmpNode;
@@ -91,7 +88,7 @@ namespace FileRecoveryWizard.Controls.ResultScan
                     elementsList.Add(tmpNode.info.FileReference, tmpNode.info);
                 }
 
-                if (keyDesc == "") keyDesc = t2;
+                if (keyDesc == "") keyDesc = Constants.DriveExplorer_OtherType;
 
                 TestEDT.FileInformation _info = new TestEDT.FileInformation();
 

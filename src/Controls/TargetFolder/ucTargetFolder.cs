@@ -73,8 +73,7 @@ namespace FileRecoveryWizard.Controls.TargetFolder
         private String GetDriveFromPath(String path)
         {
             if (path == String.Empty) return "";
-            String p = path;
-            return p.Split('\\')[0].ToLower();
+            return path.Split('\\')[0].ToLower();
         }
 
         /// <summary>

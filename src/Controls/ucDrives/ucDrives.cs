@@ -77,8 +77,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
                 // then throws, and the catch skips the rest.
                 Exception error = e.Result as Exception;
                 if (error != null) MessageBox.Show(frmMain.myForm, error.Message, Constants.RECOVERY_FOLDER_ERROR_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                TreeModel ee = (TreeModel)(e.Result as TreeModel) ?? new TreeModel();
-                treeDrives.Model = ee;
+                treeDrives.Model = e.Result as TreeModel ?? new TreeModel();
                 treeDrives.Root.ExpandAll();
                 // Selecting the root row raises SelectionChanged. The root carries no Drive, so
                 // the welcome page is shown and SelectedDrive is cleared.
@@ -221,8 +220,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
             // already visible.
             if (pnlRight.Controls.Count > 0)
             {
-                Control cc = pnlRight.Controls[0];
-                shownPage = cc.GetType().Name;
+                shownPage = pnlRight.Controls[0].GetType().Name;
             }
             Drive d = n.Tag as Drive;
             // This is set to null for the root and the "Images" group, since they carry no Drive.
