@@ -25,9 +25,9 @@ namespace FileRecoveryWizard.Controls
             public bool fFocus = false;
         }
 
-        const ulong RootID = 1;
-        const ulong TypeRootID = 555;
-        const ulong FullScanID = 333;
+        public const ulong RootID = 1;
+        public const ulong TypeRootID = 555;
+        public const ulong FullScanID = 333;
 
         public bool IsFullScan { get; set; }
         public bool ShowDriveHex { get; set; }

@@ -13,7 +13,7 @@ namespace FileRecoveryWizard.myForms
     /// </summary>
     public class RescueWizard
     {
-        private const int FirstStep = 3;
+        public const int FirstStep = 3;
         private const int LastStep = 8;
 
         public ucDrivesPage drivesStep;

@@ -139,21 +139,21 @@ namespace FileRecoveryWizard.Controls.FullScan {
 				else {
 					this.timer_Tick(new object(), new System.EventArgs());
 					lblProgress.Text = FileRecoveryWizard.Classes.Constants.FullScan_ScanCompleted;
-					if (!drvExplorer.FullElements.ContainsKey(333)) {
+					if (!drvExplorer.FullElements.ContainsKey(ucDriveExplorer.FullScanID)) {
 						TestEDT.FileInformation fil = new TestEDT.FileInformation();
-						fil.ParentDirectoryID = 1;
-						fil.FileReference = 333;
-						drvExplorer.FullElements.Add(333, fil);
+						fil.ParentDirectoryID = ucDriveExplorer.RootID;
+						fil.FileReference = ucDriveExplorer.FullScanID;
+						drvExplorer.FullElements.Add(ucDriveExplorer.FullScanID, fil);
 					}
 					{
 						TestEDT.FileInformation fil = new TestEDT.FileInformation();
 						fil.FileReference = 888;
-						fil.ParentDirectoryID = 333;
+						fil.ParentDirectoryID = ucDriveExplorer.FullScanID;
 						fil.Name = FileRecoveryWizard.Classes.Constants.FullScan_FolderForFullScanFiles;
 						fil.IsFile = false;
 						drvExplorer.FullElements.Add(888, fil);
 					}
-					drvExplorer.FullElements[333].ReservedFilesInFolder.Add(888);
+					drvExplorer.FullElements[ucDriveExplorer.FullScanID].ReservedFilesInFolder.Add(888);
 					drvExplorer.MaxID += (ulong)(fs.LostFiles.Count + 100);
 					foreach (TestEDT.FullScan.LostFileInfo lfi in fs.LostFiles.Values) {
 						if (!drvExplorer.FullElements.ContainsKey(drvExplorer.MaxID + lfi.SectorNumber)) {

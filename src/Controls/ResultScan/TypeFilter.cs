@@ -80,11 +80,11 @@ namespace FileRecoveryWizard.Controls.ResultScan
                 {
                     tmpNode = new GroupNode();
                     tmpNode.info.FileReference = StartCounter;
-                    tmpNode.info.ParentDirectoryID = 555;
+                    tmpNode.info.ParentDirectoryID = ucDriveExplorer.TypeRootID;
                     tmpNode.info.Name = keyName;
                     StartCounter++;
                     Groups.Add(keyName, tmpNode);
-                    elementsList[555].ReservedFilesInFolder.Add(tmpNode.info.FileReference);
+                    elementsList[ucDriveExplorer.TypeRootID].ReservedFilesInFolder.Add(tmpNode.info.FileReference);
                     elementsList.Add(tmpNode.info.FileReference, tmpNode.info);
                 }
 
@@ -128,7 +128,7 @@ namespace FileRecoveryWizard.Controls.ResultScan
             if (elementsList[id].IsIncludeDeleted) return;
             elementsList[id].IsIncludeDeleted = true;
             
-            if (elementsList[id].FileReference != 555)
+            if (elementsList[id].FileReference != ucDriveExplorer.TypeRootID)
                 MarkParent(elementsList[id].ParentDirectoryID);
         }
     }

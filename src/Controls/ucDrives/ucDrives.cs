@@ -211,7 +211,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
         {
             // Past step 3, selection changes are ignored, so SelectedDrive keeps the choice made
             // on this step.
-            if (frmMain.wizard.Step > 3) return;
+            if (frmMain.wizard.Step > RescueWizard.FirstStep) return;
             if (treeDrives.SelectedNode == null) return;
             // SelectedNode is the view node. Its Tag is the model Node, whose Tag holds the Drive.
             Node n = (treeDrives.SelectedNode.Tag as Node);
@@ -269,7 +269,7 @@ namespace FileRecoveryWizard.Controls.ucDrives
                     ucWelcome welcome = new ucWelcome();
                     welcome.Dock = DockStyle.Fill;
                     pnlRight.Controls.Add(welcome);
-                    if (frmMain.wizard.Step == 3)
+                    if (frmMain.wizard.Step == RescueWizard.FirstStep)
                         frmMain.myForm.btnNext.Enabled = false;
                 }
         }
