@@ -74,7 +74,7 @@ namespace FileRecoveryWizard.Controls
         }
 
         public Dictionary<ulong, FileInformation> FullElements = new Dictionary<ulong, FileInformation>();
-        public FileRescueLib.Drive fsi = null;
+        public FileRescueLib.Drive drive = null;
         public FileSystem FS_total = null;
         public ulong MaxID = 0;
         public VisibleVariant visibleVariant = VisibleVariant.Folder;
@@ -287,7 +287,7 @@ namespace FileRecoveryWizard.Controls
 
         string GetDriveName()
         {
-            string name = fsi != null ? fsi.GetDriveName() : null;
+            string name = drive != null ? drive.GetDriveName() : null;
             if (string.IsNullOrEmpty(name)) name = "Drive";
             return name;
         }

@@ -285,7 +285,7 @@ namespace FileRecoveryWizard.Controls.LiteScan
 
             frmMain.myForm.mylog.CreateMessage("scan().. OK", LogType.system);
             frmMain.wizard.scanresultStep.ucDriveExplorer1.FullElements = fulllist;
-            frmMain.wizard.scanresultStep.ucDriveExplorer1.fsi = drv;
+            frmMain.wizard.scanresultStep.ucDriveExplorer1.drive = drv;
             frmMain.wizard.scanresultStep.ucDriveExplorer1.FS_total = FS_total;
             if (this.InvokeRequired)
                 this.Invoke(new MethodInvoker(delegate
